@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class VersionLabel : MonoBehaviour 
+{
+	void Start () 
+	{
+        RefreshVersion(RoboInterface.firmwareVersion);
+		RefreshVersion("");
+        RoboInterface.FirmwareVersionEvent += RefreshVersion;
+	}
+	
+    void OnDestroy()
+    {
+        RoboInterface.FirmwareVersionEvent -= RefreshVersion;
+    }
+
+    void RefreshVersion(string version)
+    {
+        Text component = GetComponent<Text>();
+		component.text = "FW: "+version+" App: "+Application.version;
+    }
+}

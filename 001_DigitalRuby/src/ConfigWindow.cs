@@ -54,6 +54,6 @@ public class ConfigWindow : MonoBehaviour
 
 	public void BugReport()
 	{
-		
+		FindObjectOfType<BugReport>().Report();
 	}
 }

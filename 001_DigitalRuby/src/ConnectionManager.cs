@@ -99,7 +99,7 @@ public class ConnectionManager : MonoBehaviour
         if (!button.robo && !showAllDevices)
             button.gameObject.SetActive(false);
 
-        button.GetComponentInChildren<Text>().text = name.Length > 16 ? name.Substring(0, 16) + "..." : name;
+        button.GetComponentInChildren<Text>(true).text = name.Length > 16 ? name.Substring(0, 16) + "..." : name;
         button.time = Time.time;
 
         if (spinner)

@@ -134,9 +134,11 @@ public class Controller : MonoBehaviour
 
     public void UpdateProcess()
     {
+        RoboInterface.FirmwareUpdate(true, true);
     }
 
     public void MountUserPartition(bool on)
     {
+        RoboInterface.MountUSB(on);
     }
 }

@@ -42,6 +42,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
 	public Text wifiNextPluginButton;
 	public Image wifiProgress;
 	public Image wifiDot;
+	public string firmwareAddress = "http://192.168.4.1:8032";
 
 	[Header("Small Screen")]
 	public RectTransform[] topTransforms;
@@ -213,7 +214,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
 
 		while (true)
 		{
-			www = UnityWebRequest.Put("http://192.168.4.1:8032", data);
+			www = UnityWebRequest.Put(firmwareAddress, data);
 
 			www.SendWebRequest();
 

@@ -20,6 +20,7 @@ public class NewTestScenario : MonoBehaviour {
 	public GameObject spinner;
 
 	public Button wifiSettingsButton;
+	public string firmwareAddress = "http://192.168.4.1:8032";
 
 	private string oldVersion;
 
@@ -138,7 +139,7 @@ public class NewTestScenario : MonoBehaviour {
 
 		while (true)
 		{
-			www = UnityWebRequest.Put("http://192.168.4.1:8032", data);
+			www = UnityWebRequest.Put(firmwareAddress, data);
 			www.timeout = 10;
 
 			yield return www.SendWebRequest();

@@ -8,11 +8,13 @@ public class SystemAlerts : MonoBehaviour
 	void Start()
 	{
 		RoboInterface.BatteryAlertEvent += OnBatteryAlert;
+		RoboInterface.FirmwareUpdateEvent += OnFirmwareUpdate;
 	}
 
 	void OnDestroy()
 	{
 		RoboInterface.BatteryAlertEvent -= OnBatteryAlert;
+		RoboInterface.FirmwareUpdateEvent -= OnFirmwareUpdate;
 	}
 
 	private void OnBatteryAlert()

@@ -76,6 +76,8 @@ public static class RoboInterface
 	public delegate void ButtonEventHandler(byte pressed, int index);
 	public static event ButtonEventHandler ButtonEvent;
 
+	public enum FirmwareUpdateStatus { NoUpdate, Connecting, Downloading, PendingInstall, Done, BadPowerSource, ConnectionFailed, DownloadFailed, CheckSumFailed }
+	public enum WiFiManagerCommand { Disconnect, Connect }
 	const byte InCommandGetConfig = 0x01;
 
 	private struct CommandHeader

@@ -1,0 +1,6 @@
+public enum BluetoothStates
+{
+    Disconnected = RoboPlugin.StateDisconnected,
+    Connecting = RoboPlugin.StateConnecting,
+    Connected = RoboPlugin.StateConnected
+}

@@ -1,0 +1,167 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Jobs 13, 14, 18, 19, 21 through the example's lines: the splash scene and the connection scene.
+public class SplashConnectionTests
+{
+    static string Run(params string[] lines)
+    {
+        ExampleHost.Setup();
+        return ExampleHost.Run(lines);
+    }
+
+    // A fresh robot, link down, then the given lines.
+    static void Fresh(params string[] robot)
+    {
+        Run("robot drop", "frames 2");
+        ExampleHost.Robot.Reset();
+        Run(robot);
+    }
+
+    // The connection scene with the robot found and connected.
+    static string Connected(params string[] robot)
+    {
+        Fresh(robot);
+        return Run("load connection", "frames 5", "tap ConnectionButton(Clone)/Button", "frames 30");
+    }
+
+    // FirstLaunch keeps its answer for the process; null asks PlayerPrefs again.
+    static void FirstTime(bool? first)
+    {
+        typeof(FirstLaunch).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, first);
+    }
+
+    [Fact]
+    public void FirstRunShowsOnboardingOnce()
+    {
+        ExampleHost.Setup();
+        PlayerPrefs.DeleteKey("launched");
+        FirstTime(null);
+        var o = Run("load 0", "frames 20", "print Onboarding");
+        Assert.Contains("text=\"CREATE YOUR OWN CONTROL PANEL\"", o);
+        Assert.Contains("Dot0 fill", o);
+        Assert.Contains("Dot1 (inactive)", o);
+        o = Run("tap Next", "tap Next", "print Onboarding");
+        Assert.Contains("PRESS PLAY AND TAKE OFF", o);
+        Assert.Contains("sprite=letsGo", o);
+        o = Run("tap Next", "frames 2", "print Onboarding");
+        Assert.Contains("no object Onboarding", o);
+
+        // A later launch: the onboarding is gone and a tap on the splash goes on to my_robot.
+        FirstTime(null);
+        o = Run("load 0", "frames 2", "print Canvas");
+        Assert.DoesNotContain("Onboarding", o);
+        Assert.Contains("TapArea", o);
+        o = Run("tap TapArea", "frames 2", "print Splash");
+        Assert.Contains("no object Splash", o);
+        FirstTime(true);
+    }
+
+    [Fact]
+    public void SplashWidgets()
+    {
+        FirstTime(true);
+        var o = Run("screen 1920 1080 160", "load 0", "frames 40", "print FPS", "print Store", "print Subtitle");
+        Assert.Contains("FPS text=\"60\"", o);
+        Assert.Contains("Store text=\"Google Play\"", o);
+        Assert.DoesNotContain("Subtitle (inactive)", o);
+        o = Run("screen 800 480 320", "load 0", "frames 2", "print Subtitle");
+        Assert.Contains("small screen", o);
+        Assert.Contains("Subtitle (inactive)", o);
+        Run("screen 1080 1920 420");
+    }
+
+    [Fact]
+    public void ConnectionWidgets()
+    {
+        Fresh();
+        var o = Run("load connection", "frames 5", "print List");
+        Assert.Contains("text=\"Robo\"", o);
+        Assert.Contains("ConnectionButton(Clone) (inactive)", o);
+        o = Run("tap ShowAll", "frames 65", "print ShowAll", "print List");
+        Assert.Contains("Label text=\"Show all devices\" color=#FFFFFFFF", o);
+        Assert.Contains("text=\"Headphones\"", o);
+        Assert.DoesNotContain("(inactive)", o.Substring(o.IndexOf("List")).Replace("Spinner (inactive)", ""));
+        o = Run("tap OpenWiFi", "frames 2", "type WiFiSettings/SSID Garden", "call Network Network SetStrength -60", "print Network");
+        Assert.Contains("Name text=\"Garden\"", o);
+        Assert.Contains("sprite=signal2", o);
+    }
+
+    [Fact]
+    public void OlderUpdateScreens()
+    {
+        // Wi-Fi update of an old board: the robot asks for a network, downloads, installs on the charger.
+        Connected("robot firmware 1.4.0", "robot available 1.5.0", "robot battery 80 2", "robot network HomeNet secret");
+        var o = Run("tap OpenUpdate", "frames 2", "print UpdateDialog/Power/Ok");
+        Assert.Contains("interactable=True", o);
+        o = Run("tap UpdateDialog/Power/Ok", "frames 5", "print UpdateDialog/WiFi");
+        Assert.Contains("input=\"HomeNet\"", o);
+        o = Run("type UpdateDialog/WiFi/Password secret", "tap UpdateDialog/WiFi/Connect", "frames 70", "print UpdateDialog/Update");
+        Assert.Contains("Downloading the update (0.2/1.0MB)", o);
+        Assert.Contains("Fill fill=0.20", o);
+        o = Run("frames 400", "print UpdateDialog/Update/Message", "outputs");
+        Assert.Contains("Update successfully installed!", o);
+        Assert.Contains("firmware 1.5.0", o);
+
+        // USB update: mount, copy page, unmount, and the finish page once the robot is back.
+        Run("robot firmware 1.5.0", "robot available 1.6.0", "tap OpenUSB", "frames 2", "tap USBUpdate/Main/Mount", "tap USBUpdate/Main/Next", "frames 40");
+        o = Run("print USBUpdate", "outputs");
+        Assert.Contains("usb: mounted", o);
+        Assert.Contains("  Main (inactive)", o);
+        o = Run("tap USBUpdate/Copy/Unmount", "frames 600", "print USBUpdate/Finish", "outputs");
+        Assert.Contains("usb: unmounted", o);
+        Assert.Contains("Your Robo is now up to date!", o);
+        Assert.Contains("firmware 1.6.0", o);
+    }
+
+    [Fact]
+    public void ConfigWindowSlidesAndCalls()
+    {
+        Connected();
+        var o = Run("tap OpenConfig", "frames 40", "print Config", "print TapToHide");
+        Assert.Contains("Config at=0,300", o);
+        Assert.DoesNotContain("TapToHide (inactive)", o);
+        o = Run("tap Config/USB", "frames 2", "print Config/USB", "outputs");
+        Assert.Contains("USB fill=1.00 color=#00FF00FF", o);
+        Assert.Contains("usb: mounted", o);
+        o = Run("tap Config/Bug");
+        Assert.Contains("mailto:bugs@toyrobot.example?subject=BUG%20REPORT", o);
+        o = Run("tap Config/Update", "tap TapToHide", "frames 40", "print Config", "print TapToHide");
+        Assert.Contains("Sending command: 3 data: 01-01", o);
+        Assert.DoesNotContain("Config at=", o);
+        Assert.Contains("TapToHide (inactive)", o);
+    }
+
+    [Fact]
+    public void RobotWiFiSettings()
+    {
+        Connected("wifi HomeNet", "robot network HomeNet secret");
+        var o = Run("tap OpenWiFi", "frames 2", "type WiFiSettings/Password secret", "tap WiFiSettings/Send", "tap WiFiSettings/Toggle", "frames 5", "print WiFiSettings/Status");
+        Assert.Contains("text=\"connecting\"", o);
+        o = Run("frames 40", "tap WiFiSettings/Refresh", "robot send wifi online", "frames 5", "print WiFiSettings");
+        Assert.Contains("SSID fill=1.00 color=#FFFFFFFF input=\"HomeNet\"", o);
+        Assert.Contains("Status text=\"connected\"", o);
+        Assert.Contains("Detail text=\"online\"", o);
+    }
+
+    [Fact]
+    public void FactoryTest()
+    {
+        Connected("robot firmware 2.1.0", "robot available 2.2.0", "wifi HomeNet");
+        var o = Run("tap OpenTest", "frames 5", "print FactoryTest/Charging/Done");
+        Assert.Contains("interactable=False", o);
+        o = Run("robot battery 80 2", "frames 5", "print FactoryTest/Charging/Done");
+        Assert.Contains("interactable=True", o);
+        o = Run("tap FactoryTest/Charging/Done", "wifi ROBO-OTA", "focus true", "print FactoryTest/OTA");
+        Assert.Contains("更新 - updating", o);
+        o = Run("frames 2", "wait 300", "frames 400", "print FactoryTest/OTA");
+        Assert.Contains("Put upload complete!", o);
+        Assert.Contains("更新成功 - update successful", o);
+        Assert.DoesNotContain("LongTest (inactive)", o);
+        o = Run("tap FactoryTest/OTA/LongTest", "frames 2", "outputs", "print FactoryTest");
+        Assert.Contains("long test: 100 min", o);
+        Assert.Contains("link disconnected", o);
+        Assert.Contains("FactoryTest (inactive)", o);
+    }
+}

@@ -117,7 +117,12 @@ public static class ExampleHost
                 break;
             case "drag":
                 var go = Get(w[1]);
-                Drag(go, w[2] == "to" ? Center(Get(w[3])) : new Vector2(F(w[2]), F(w[3])));
+                if (w[2] == "to")
+                    Drag(go, Center(Get(w[3])));
+                else if (w[2] == "by")
+                    Drag(go, Center(go) + new Vector2(F(w[3]), F(w[4])));
+                else
+                    Drag(go, new Vector2(F(w[2]), F(w[3])));
                 break;
             case "call":
                 Call(Get(w[1]), w[2], w[3], w.Length > 4 ? string.Join(" ", w.Skip(4)) : null);
@@ -317,19 +322,19 @@ public static class ExampleHost
         ptr.hover = now;
     }
 
+    // Trailing optional parameters take their defaults.
     static void Call(GameObject go, string type, string method, string arg)
     {
         var c = go.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == type);
         if (c == null)
             throw new Exception(go.name + " has no " + type);
+        int n = arg == null ? 0 : 1;
         var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-            .First(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
-        object[] args = null;
+            .First(x => x.Name == method && x.GetParameters().Length >= n && x.GetParameters().Count(p => !p.IsOptional) <= n);
+        var ps = m.GetParameters();
+        var args = ps.Select(p => p.DefaultValue).ToArray();
         if (arg != null)
-        {
-            var pt = m.GetParameters()[0].ParameterType;
-            args = new[] { pt.IsEnum ? Enum.Parse(pt, arg) : Convert.ChangeType(arg, pt, Inv) };
-        }
+            args[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg) : Convert.ChangeType(arg, ps[0].ParameterType, Inv);
         var r = m.Invoke(c, args);
         if (m.ReturnType != typeof(void))
             Console.WriteLine("=> " + r);
@@ -348,7 +353,7 @@ public static class ExampleHost
             s.Append(" (inactive)");
         var rt = t as RectTransform;
         if (rt != null && rt.anchoredPosition != Vector2.zero)
-            s.Append(" at=" + rt.anchoredPosition.x.ToString("0.#", Inv) + "," + rt.anchoredPosition.y.ToString("0.#", Inv));
+            s.Append(" at=" + (rt.anchoredPosition.x + 0f).ToString("0.#", Inv) + "," + (rt.anchoredPosition.y + 0f).ToString("0.#", Inv));
         foreach (var c in t.GetComponents<Component>())
         {
             if (c is Text)

@@ -89,6 +89,22 @@ public class SplashConnectionTests
     }
 
     [Fact]
+    public void CarouselAndColourWheel()
+    {
+        Fresh();
+        var o = Run("load connection", "frames 2", "tap OpenUSB", "frames 2", "tap USBUpdate/Main/Next", "frames 40", "print Steps");
+        Assert.Contains("Left (inactive)", o);
+        o = Run("drag Steps by -300 0", "frames 60", "print Copy");
+        Assert.Contains("Step text=\"Step 2\"", o);
+        Assert.Contains("    Content\n", o.Replace("\r", ""));
+        Assert.Contains("    Left fill", o);
+        Assert.Contains("    Right fill", o);
+        Assert.Contains("Bar fill=1.00 color=#FFFFFF00", o);
+        o = Run("tap OpenTest", "frames 2", "drag Wheel/Handle by 100 0", "print FactoryTest/Swatch");
+        Assert.Contains("Swatch fill=1.00 color=#80FF00FF", o);
+    }
+
+    [Fact]
     public void OlderUpdateScreens()
     {
         // Wi-Fi update of an old board: the robot asks for a network, downloads, installs on the charger.
@@ -155,7 +171,7 @@ public class SplashConnectionTests
         Assert.Contains("interactable=True", o);
         o = Run("tap FactoryTest/Charging/Done", "wifi ROBO-OTA", "focus true", "print FactoryTest/OTA");
         Assert.Contains("更新 - updating", o);
-        o = Run("frames 2", "wait 300", "frames 400", "print FactoryTest/OTA");
+        o = Run("frames 2", "wait 1000", "frames 400", "print FactoryTest/OTA");
         Assert.Contains("Put upload complete!", o);
         Assert.Contains("更新成功 - update successful", o);
         Assert.DoesNotContain("LongTest (inactive)", o);

@@ -24,11 +24,5 @@ public class RoboToggle : MonoBehaviour, IPointerClickHandler
         isOn = !isOn;
     }
 
-    void OnDisable()
-    {
-        // A control switched off leaves nothing driving.
-        isOn = false;
-    }
-
     [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
 }

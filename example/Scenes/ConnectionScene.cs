@@ -96,6 +96,7 @@ public static class ConnectionScene
         usb.finishText = finish.GetComponentInChildren<Text>(true);
         usb.mount = Kit.Button(main, "Mount", usb.Mount, "Mount");
         Kit.Button(main, "Next", () => flow.Push(copy.GetComponent<RectTransform>()), "Next");
+        Steps(copy);
         var movie = Kit.Obj(copy, "Movie", 300, 200);
         movie.AddComponent<RawImage>();
         movie.AddComponent<MovieTest>();
@@ -104,6 +105,32 @@ public static class ConnectionScene
         Kit.Button(finish, "Done", flow.PopAll, "Done");
         Kit.Button(go, "Close", () => go.SetActive(false), "X");
         return go;
+    }
+
+    // The copy steps as a swiped carousel that snaps to a step, with arrows and a fading bar.
+    static void Steps(GameObject page)
+    {
+        var go = Kit.Obj(page, "Steps", 400, 300);
+        var content = Kit.Obj(go, "Content", 1200, 300);
+        content.AddComponent<HorizontalLayoutGroup>();
+        for (int i = 0; i < 3; i++)
+            Kit.Image(content, "Step" + (i + 1), 400, 300).transform.localPosition = new Vector3(-400 + 400 * i, 0, 0);
+        content.transform.localPosition = new Vector3(400, 0, 0);
+        var rect = go.AddComponent<ScrollRect>();
+        rect.content = content.GetComponent<RectTransform>();
+        rect.viewport = go.GetComponent<RectTransform>();
+        rect.vertical = false;
+        var snap = go.AddComponent<ScrollSnap>();
+        snap.onIndexChanged = new ScrollSnap.IndexChangedEvent();
+        snap.onDragEnded = new ScrollSnap.IndexChangedEvent();
+        var label = Kit.Text(page, "Step", "Step 1");
+        snap.onIndexChanged.AddListener(i => label.text = "Step " + (i + 1));
+        var arrows = go.AddComponent<GroupsScroll>();
+        arrows.left = Kit.Image(go, "Left", 40, 40);
+        arrows.right = Kit.Image(go, "Right", 40, 40);
+        arrows.scrollBar = Kit.Image(go, "Bar", 400, 10);
+        rect.onValueChanged.AddListener(arrows.ScrollChanged);
+        snap.onDragEnded.AddListener(i => arrows.ShowScroll(false));
     }
 
     static FirmwareUpdateDialog BuildUpdateDialog(GameObject canvas)
@@ -188,6 +215,15 @@ public static class ConnectionScene
         t.wifiSettingsButton = Kit.Button(t.otaScreen, "WiFiSettings", t.OpenWiFiSettings, "WiFi settings");
         t.longTermTestButton = Kit.Button(t.otaScreen, "LongTest", t.StartLongTermTest, "Long test");
         t.longTermTestButton.gameObject.SetActive(false);
+
+        // A colour to check the LEDs against.
+        var wheel = Kit.Image(go, "Wheel", 200, 200).gameObject.AddComponent<ColorWheel>();
+        wheel.handle = Kit.Image(wheel.gameObject, "Handle", 20, 20).rectTransform;
+        wheel.onValueChanged = new ColorWheel.ValueChangedEvent();
+        wheel.onHandleDown = new UnityEvent();
+        wheel.onHandleUp = new UnityEvent();
+        var swatch = Kit.Image(go, "Swatch", 40, 40);
+        wheel.onValueChanged.AddListener(c => swatch.color = c);
         return go;
     }
 }

@@ -322,7 +322,9 @@ public static class EditorScene
         var rc = Block(name, type, module, 2, 2, typeof(DriveData));
         rc.requirement = Module.BitmaskForType(ModuleType.Motor, 0) | Module.BitmaskForType(ModuleType.Motor, 1);
         rc.gameObject.AddComponent<MotorSetup>();
-        Kit.Image(rc.gameObject, "Settings", 60, 60).gameObject.AddComponent<SettingsPopup>().settingsPrefab = settings;
+        var icon = Kit.Image(rc.gameObject, "Settings", 60, 60);
+        icon.rectTransform.anchorMin = icon.rectTransform.anchorMax = new Vector2(0.5f, 1);
+        icon.gameObject.AddComponent<SettingsPopup>().settingsPrefab = settings;
         return rc;
     }
 
@@ -330,7 +332,7 @@ public static class EditorScene
     {
         var rc = Drive("Joystick", "joystick", ModuleType.Motor, settings);
         var jc = rc.gameObject.AddComponent<JoystickController>();
-        var stick = Kit.Image(Kit.Obj(rc.gameObject, "Area", 300, 300), "Stick", 100, 100).gameObject;
+        var stick = Kit.Image(Kit.Obj(rc.gameObject, "Area", 200, 200), "Stick", 80, 80).gameObject;
         stick.AddComponent<CanvasGroup>();
         var j = stick.AddComponent<global::Joystick>();
         j.onAxisChanged = new global::Joystick.AxisChangedEvent();

@@ -83,8 +83,8 @@ public static class MyRobotScene
         my.loudnessSlider.onValueChanged.AddListener(my.LoudnessChanged);
 
         Kit.Text(on, "FirmVersion").gameObject.AddComponent<FirmVersionLabel>();
-        Kit.Text(on, "Version").gameObject.AddComponent<VersionLabel>();
-        Kit.Text(on, "AppVersion").gameObject.AddComponent<AppVersionLabel>();
+        Kit.Text(screen, "Version").gameObject.AddComponent<VersionLabel>();
+        Kit.Text(screen, "AppVersion").gameObject.AddComponent<AppVersionLabel>();
         var bug = Kit.Button(screen, "BugReport", null, "Report a bug");
         bug.onClick.AddListener(bug.gameObject.AddComponent<BugReport>().Report);
     }
@@ -246,6 +246,8 @@ public static class MyRobotScene
         var list = new GameObject[n];
         for (int i = 0; i < n; i++)
             list[i] = Kit.Fill(canvas, name + i);
+        for (int i = name == "Update" ? 1 : 0; i < n; i++)
+            list[i].SetActive(false);
         return list;
     }
 }

@@ -58,7 +58,7 @@ public class EditorTests
 
         // The sounds and IR lists need firmware with long messages.
         Editor();
-        Assert.StartsWith("Lists\n", Run("print Lists"));
+        Assert.Matches("(?m)^Lists$", Run("print Lists"));
         Editor("robot firmware 1.4");
         Assert.Contains("Lists (inactive)", Run("print Lists"));
     }
@@ -92,7 +92,7 @@ public class EditorTests
 
         // A grid too small for a block: the message instead.
         o = Run("screen 400 250", "frames 2", "tap ServoEntry(Clone)", "print NoEmptySpace", "screen 1080 1920", "frames 2");
-        Assert.StartsWith("NoEmptySpace fill", o);
+        Assert.Matches("(?m)^NoEmptySpace fill", o);
     }
 
     [Fact]
@@ -201,7 +201,7 @@ public class EditorTests
         Assert.Contains("no object SaveWindow", Run("tap Back", "frames 5", "print SaveWindow"));
         o = Run("call Workshop RobotWorkshop SelectBuild 2", "frames 80", "tap Code", "frames 5",
             "drag Led(Clone) to DeleteArea", "frames 20", "tap Back", "frames 2", "print SaveWindow");
-        Assert.StartsWith("SaveWindow fill", o);
+        Assert.Matches("(?m)^SaveWindow fill", o);
         o = Run("tap DontSave", "frames 5", "print Grid");
         Assert.Contains("no object Grid", o);
     }

@@ -6,7 +6,6 @@ public class VersionLabel : MonoBehaviour
 	void Start () 
 	{
         RefreshVersion(RoboInterface.firmwareVersion);
-		RefreshVersion("");
         RoboInterface.FirmwareVersionEvent += RefreshVersion;
 	}
 	

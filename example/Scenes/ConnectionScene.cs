@@ -121,8 +121,6 @@ public static class ConnectionScene
         rect.viewport = go.GetComponent<RectTransform>();
         rect.vertical = false;
         var snap = go.AddComponent<ScrollSnap>();
-        snap.onIndexChanged = new ScrollSnap.IndexChangedEvent();
-        snap.onDragEnded = new ScrollSnap.IndexChangedEvent();
         var label = Kit.Text(page, "Step", "Step 1");
         snap.onIndexChanged.AddListener(i => label.text = "Step " + (i + 1));
         var arrows = go.AddComponent<GroupsScroll>();
@@ -219,9 +217,6 @@ public static class ConnectionScene
         // A colour to check the LEDs against.
         var wheel = Kit.Image(go, "Wheel", 200, 200).gameObject.AddComponent<ColorWheel>();
         wheel.handle = Kit.Image(wheel.gameObject, "Handle", 20, 20).rectTransform;
-        wheel.onValueChanged = new ColorWheel.ValueChangedEvent();
-        wheel.onHandleDown = new UnityEvent();
-        wheel.onHandleUp = new UnityEvent();
         var swatch = Kit.Image(go, "Swatch", 40, 40);
         wheel.onValueChanged.AddListener(c => swatch.color = c);
         return go;

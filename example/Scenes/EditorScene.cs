@@ -45,7 +45,7 @@ public static class EditorScene
         var bar = Kit.Obj(canvas, "Bar", 1000, 120);
         var brt = bar.GetComponent<RectTransform>();
         brt.anchorMin = brt.anchorMax = brt.pivot = new Vector2(0.5f, 1);
-        var back = Kit.Button(bar, "Back", workspace.Exit, "Back");
+        Kit.Button(bar, "Back", workspace.Exit, "Back");
         var play = Kit.Button(bar, "Play", controller.Play, "Play");
         play.interactable = false;
         controller.playButton = grid.playButton = play.gameObject;
@@ -231,9 +231,7 @@ public static class EditorScene
         s.maxValue = max;
         s.defaultValue = 0;
         s.axis = vertical ? RoboSlider.Axis.Vertical : RoboSlider.Axis.Horizontal;
-        s.onValueChanged = new RoboSlider.ValueChangedEvent();
-        s.onHandleDown = new UnityEvent();
-        s.onHandleUp = new UnityEvent();
+        Kit.Text(go, "Value", "").gameObject.AddComponent<SliderValue>();
         // Marks at the ends, to drag the handle to.
         var anchors = new[] { vertical ? new Vector2(0.5f, 1) : new Vector2(1, 0.5f), vertical ? new Vector2(0.5f, 0) : new Vector2(0, 0.5f) };
         for (int i = 0; i < 2; i++)
@@ -271,9 +269,6 @@ public static class EditorScene
         sc.name = Kit.Text(go, "Name");
         var dial = Kit.Obj(go, "Dial", 300, 300).AddComponent<RoundSlider>();
         dial.handles = new[] { Kit.Image(dial.gameObject, "Handle", 60, 60).rectTransform };
-        dial.onValueChanged = new RoundSlider.ValueChangedEvent();
-        dial.onHandleDown = new UnityEvent();
-        dial.onHandleUp = new UnityEvent();
         var relay = go.AddComponent<Relay>();
         relay.withFloat.AddListener(sc.UpdateAngle);
         dial.onValueChanged.AddListener(relay.Call);

@@ -28,8 +28,8 @@ public static class MyRobotScene
         }
 
         Robot(my, my.screens[0]);
-        var projects = Projects(my, my.screens[2]);
-        Workshop(my, my.screens[1], projects);
+        Projects(my, my.screens[2]);
+        Workshop(my, my.screens[1]);
         my.newFirmwareUpdate = FirmwareUpdate();
         Kit.Button(my.connectedScreen, "Update", () => my.newFirmwareUpdate.ShowDialog(true), "Update");
 
@@ -89,9 +89,10 @@ public static class MyRobotScene
         bug.onClick.AddListener(bug.gameObject.AddComponent<BugReport>().Report);
     }
 
-    static ProjectController Projects(MyRobot my, GameObject screen)
+    static void Projects(MyRobot my, GameObject screen)
     {
-        var pc = screen.AddComponent<ProjectController>();
+        // On the canvas: the workshop's code button and each card look it up among active objects.
+        var pc = my.gameObject.AddComponent<ProjectController>();
         pc.container = Kit.Fill(screen, "Container").AddComponent<GridLayoutGroup>();
         var edit = Kit.Button(screen, "Edit", my.ToggleEdit, "Edit");
         my.editButton = edit.GetComponentInChildren<Text>();
@@ -116,10 +117,9 @@ public static class MyRobotScene
         card.cross = Kit.Button(go, "Cross", card.DeleteProject, "x").GetComponent<RectTransform>();
         card.cross.localScale = Vector3.zero;
         pc.cardLargePrefab = pc.cardSmallPrefab = slot;
-        return pc;
     }
 
-    static void Workshop(MyRobot my, GameObject screen, ProjectController projects)
+    static void Workshop(MyRobot my, GameObject screen)
     {
         var w = screen.AddComponent<RobotWorkshop>();
         w.navigation = my.navigation;

@@ -22,13 +22,11 @@ public static class SplashScene
         var tapArea = Kit.Fill(splash, "TapArea");
         tapArea.AddComponent<EmptyGraphic>();
         var tap = tapArea.AddComponent<TapTrigger>();
-        tap.onTap = new UnityEvent();
         tap.onTap.AddListener(screen.Load);
 
         var store = Kit.Text(splash, "Store", "App Store");
         var platform = store.gameObject.AddComponent<PlatformSpecific>();
         platform.android = true;
-        platform.action = new UnityEvent();
         platform.action.AddListener(() => store.text = "Google Play");
 
         Kit.Text(canvas, "FPS").gameObject.AddComponent<FPS>();
@@ -56,7 +54,6 @@ public static class SplashScene
 
         var scaler = canvas.AddComponent<DeviceScaler>();
         scaler.transformsToScale = new Transform[] { panel.transform };
-        scaler.onSmallScreen = new UnityEvent();
 
         var first = Kit.Obj(canvas, "FirstLaunch").AddComponent<FirstLaunch>();
         first.killIfNotFirstTime = new GameObject[] { onboarding };

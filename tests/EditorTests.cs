@@ -206,6 +206,17 @@ public class EditorTests
         Assert.Contains("no object Grid", o);
     }
 
+    // The top bar's Update and Mount reach the robot as the update and mount commands.
+    [Fact]
+    public void UpdateAndMountFromTheTopBar()
+    {
+        Editor();
+        ExampleHost.Robot.Received.Clear();
+        var o = Run("tap Update", "tap Mount", "frames 3", "outputs");
+        Assert.Contains((byte)0x03, ExampleHost.Robot.Received);
+        Assert.Contains("usb: mounted", o);
+    }
+
     [Fact]
     public void SoundsAndIrs()
     {

@@ -235,7 +235,7 @@ public class MyRobotTests
         o = Run("frames 200", "robot send lowbattery", "frames 3", "print Canvas/Notification(Clone)");
         Assert.Contains("BatteryIcon(Clone)", o);
         Assert.Contains("Robo battery is low, please connect to the charger.", o);
-        o = Run("frames 200", "call SystemAlerts SystemAlerts OnFirmwareUpdate 1", "print Canvas/Notification(Clone)");
+        o = Run("frames 200", "robot send update 1", "frames 3", "print Canvas/Notification(Clone)");
         Assert.Contains("New firmware update is available.", o);
         Assert.Equal(Color.green, Led());
 

@@ -524,7 +524,7 @@ public class RoboPhone
      *   network <ssid> [password]       the Wi-Fi network the robot can join
      *   phonewifi [ssid]                the phone's Wi-Fi name (none: not on Wi-Fi)
      *   drop                            the link is lost (the robot stays on, so it can be found again)
-     *   send temperature <value> | send lowbattery | send time | send wifi <text>   the robot tells the app
+     *   send temperature <value> | send lowbattery | send time | send wifi <text> | send update <status>   the robot tells the app
      */
     public void Set(string key, string[] values)
     {
@@ -576,6 +576,7 @@ public class RoboPhone
                     case "lowbattery": Answer(0x11); break;
                     case "time": Answer(0x05); break;
                     case "wifi": Answer(0x44, Encoding.ASCII.GetBytes(string.Join(" ", values.Skip(1)))); break;
+                    case "update": Answer(0x03, (byte)N(values[1])); break;
                     default: throw new ArgumentException("unknown robot send: " + values[0]);
                 }
                 break;

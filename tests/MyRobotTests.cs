@@ -263,7 +263,7 @@ public class MyRobotTests
     }
 
     // Rules: a device that never answers gets three tries, then its button returns; the scan
-    // restarts every 10 s while nothing is linked.
+    // restarts every 10 s while nothing is linked; a robot silent for 30 s is forgotten.
     [Fact]
     public void ConnectGivesThreeTriesAndRescans()
     {
@@ -273,6 +273,8 @@ public class MyRobotTests
         o = Run("frames 150", "print Devices");
         Assert.Contains("Spinner (inactive)", After(o, "Headphones"));
         Assert.Contains("Restarting scan", o + Run("frames 250"));
+        Assert.Contains("Robo", Run("robot power off", "frames 1000", "print Devices"));
+        Assert.DoesNotContain("Robo", Run("frames 900", "print Devices"));
     }
 
     // Rules: both motors in one report each list only their own action; an empty rename keeps the

@@ -524,6 +524,7 @@ public class RoboPhone
      *   network <ssid> [password]       the Wi-Fi network the robot can join
      *   phonewifi [ssid]                the phone's Wi-Fi name (none: not on Wi-Fi)
      *   drop                            the link is lost (the robot stays on, so it can be found again)
+     *   power on|off                    the robot is switched on or off (off: no longer found by scans)
      *   send temperature <value> | send lowbattery | send time | send wifi <text> | send update <status>   the robot tells the app
      */
     public void Set(string key, string[] values)
@@ -538,6 +539,7 @@ public class RoboPhone
                 SetBit(config, N(values[0]) * 8 + N(values[1]), key == "plug");
                 Answer(0x01, config);
                 break;
+            case "power": online = text == "on"; break;
             case "firmware": firmware = text; break;
             case "available": available = text; break;
             case "battery":

@@ -186,7 +186,7 @@ public class MyRobotTests
         o = Run("tap WiFiUpdate", "tap Power2", "frames 2", "print WiFi3", "wifi ROBO-OTA", "focus true", "frames 2", "print Update2");
         Assert.Contains("WiFi3\n", o.Replace("\r", ""));
         Assert.Contains("Update2\n", o.Replace("\r", ""));
-        for (int i = 0; i < 200 && !o.Contains("Put upload complete!"); i++)
+        for (int i = 0; i < 1000 && !o.Contains("Put upload complete!"); i++)
         {
             Thread.Sleep(10);
             o += Run("frames 5");

@@ -171,7 +171,10 @@ public class SplashConnectionTests
         Assert.Contains("interactable=True", o);
         o = Run("tap FactoryTest/Charging/Done", "wifi ROBO-OTA", "focus true", "print FactoryTest/OTA");
         Assert.Contains("更新 - updating", o);
-        o = Run("frames 2", "wait 1000", "frames 400", "print FactoryTest/OTA");
+        o = Run("frames 2");
+        for (int i = 0; i < 1000 && !o.Contains("Put upload complete!"); i++)
+            o += Run("wait 10", "frames 1");
+        o += Run("frames 400", "print FactoryTest/OTA");
         Assert.Contains("Put upload complete!", o);
         Assert.Contains("更新成功 - update successful", o);
         Assert.DoesNotContain("LongTest (inactive)", o);

@@ -125,7 +125,13 @@ public static class ExampleHost
                     Drag(go, new Vector2(F(w[2]), F(w[3])));
                 break;
             case "call":
-                Call(Get(w[1]), w[2], w[3], w.Length > 4 ? string.Join(" ", w.Skip(4)) : null);
+                var c = Get(w[1]).GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == w[2]);
+                if (c == null)
+                    throw new Exception(w[1] + " has no " + w[2]);
+                Call(c, c.GetType(), w[3], w.Length > 4 ? new[] { string.Join(" ", w.Skip(4)) } : new string[0]);
+                break;
+            case "static":
+                Call(null, typeof(RoboInterface).Assembly.GetType(w[1], true), w[2], w.Skip(3).ToArray());
                 break;
             case "type":
                 var field = Get(w[1]).GetComponent<InputField>();
@@ -137,6 +143,10 @@ public static class ExampleHost
                 break;
             case "tilt":
                 Input.acceleration = new Vector3(F(w[1]), F(w[2]), F(w[3]));
+                break;
+            case "sensors":
+                SystemInfo.supportsGyroscope = bool.Parse(w[1]);
+                SystemInfo.supportsAccelerometer = bool.Parse(w[2]);
                 break;
             case "gyro":
                 Input.gyro.attitude = new Quaternion(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
@@ -323,19 +333,17 @@ public static class ExampleHost
     }
 
     // Trailing optional parameters take their defaults.
-    static void Call(GameObject go, string type, string method, string arg)
+    // Arguments are converted to the parameters' types; a byte array is written in hex.
+    static void Call(object target, Type type, string method, string[] arg)
     {
-        var c = go.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == type);
-        if (c == null)
-            throw new Exception(go.name + " has no " + type);
-        int n = arg == null ? 0 : 1;
-        var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+        int n = arg.Length;
+        var m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | (target == null ? BindingFlags.Static : BindingFlags.Instance))
             .First(x => x.Name == method && x.GetParameters().Length >= n && x.GetParameters().Count(p => !p.IsOptional) <= n);
         var ps = m.GetParameters();
         var args = ps.Select(p => p.DefaultValue).ToArray();
-        if (arg != null)
-            args[0] = ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, arg) : Convert.ChangeType(arg, ps[0].ParameterType, Inv);
-        var r = m.Invoke(c, args);
+        for (int i = 0; i < n; i++)
+            args[i] = ps[i].ParameterType == typeof(byte[]) ? Convert.FromHexString(arg[i]) : ps[i].ParameterType.IsEnum ? Enum.Parse(ps[i].ParameterType, arg[i]) : Convert.ChangeType(arg[i], ps[i].ParameterType, Inv);
+        var r = m.Invoke(target, args);
         if (m.ReturnType != typeof(void))
             Console.WriteLine("=> " + r);
     }
@@ -372,6 +380,8 @@ public static class ExampleHost
                 s.Append(" input=\"" + ((InputField)c).text + "\"");
             if (c is Selectable)
                 s.Append(" interactable=" + ((Selectable)c).interactable);
+            if (c is LayoutElement)
+                s.Append(" height=" + ((LayoutElement)c).preferredHeight.ToString("0.#", Inv));
         }
         Console.WriteLine(s);
         foreach (Transform child in t)

@@ -172,8 +172,8 @@ public class EditorTests
     [Fact]
     public void LeavingSavesWithPreview()
     {
-        var folder = Path.Combine(Application.persistentDataPath, "Projects");
         Editor();
+        var folder = Path.Combine(Application.persistentDataPath, "Projects");
         if (Directory.Exists(folder))
             Directory.Delete(folder, true);
         Assert.DoesNotContain("Project.xml", Run("tap Back", "frames 5"));
@@ -186,6 +186,10 @@ public class EditorTests
         Assert.Contains("input=\"Project\"", o);
         Assert.Contains("type=\"motor\"", File.ReadAllText(path));
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(path + ".png").Take(4));
+
+        // A renamed project keeps its name when it is changed and saved again.
+        Run("frames 20", "tap Card/Rename", "type Card/Name Rover", "tap Card", "frames 5", "tap LedEntry(Clone)", "frames 20", "tap Back", "frames 5");
+        Assert.Contains("name=\"Rover\"", File.ReadAllText(path));
     }
 
     [Fact]

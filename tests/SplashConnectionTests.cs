@@ -86,6 +86,7 @@ public class SplashConnectionTests
         o = Run("tap OpenWiFi", "frames 2", "type WiFiSettings/SSID Garden", "call Network Network SetStrength -60", "print Network");
         Assert.Contains("Name text=\"Garden\"", o);
         Assert.Contains("sprite=signal2", o);
+        Assert.Contains("Advanced height=0", Run("tap AdvancedHeader", "frames 30", "print WiFiSettings/Advanced"));
     }
 
     [Fact]
@@ -153,7 +154,7 @@ public class SplashConnectionTests
     public void RobotWiFiSettings()
     {
         Connected("wifi HomeNet", "robot network HomeNet secret");
-        var o = Run("tap OpenWiFi", "frames 2", "type WiFiSettings/Password secret", "tap WiFiSettings/Send", "tap WiFiSettings/Toggle", "frames 5", "print WiFiSettings/Status");
+        var o = Run("tap OpenWiFi", "frames 2", "type WiFiSettings/Advanced/Password secret", "tap WiFiSettings/Send", "tap WiFiSettings/Toggle", "frames 5", "print WiFiSettings/Status");
         Assert.Contains("text=\"connecting\"", o);
         o = Run("frames 40", "tap WiFiSettings/Refresh", "robot send wifi online", "frames 5", "print WiFiSettings");
         Assert.Contains("SSID fill=1.00 color=#FFFFFFFF input=\"HomeNet\"", o);

@@ -187,7 +187,7 @@ public class Workspace : MonoBehaviour {
             }
             // A new project passes a null path; the returned path is the base name for the
             // picture, so path P produces P.png.
-            var xml = Project.Save("Project", path);
+            var xml = Project.Save(Project.current != null ? Project.current.name : "Project", path);
             Debug.Log(xml.path);
             var r = GetComponentInChildren<Grid>();
             var gridRectTransform = r.GetComponent<RectTransform>();

@@ -172,7 +172,11 @@ public static class ConnectionScene
         Kit.Image(go);
         var w = go.AddComponent<WiFiDialog>();
         w.ssidField = Kit.Input(go, "SSID");
-        w.passwordField = Kit.Input(go, "Password");
+        // Password field folds away under its header.
+        var advanced = Kit.Obj(go, "Advanced", 800, 200);
+        advanced.AddComponent<LayoutElement>().preferredHeight = 200;
+        var drop = advanced.AddComponent<DropDown>();
+        w.passwordField = Kit.Input(advanced, "Password");
         w.wifiStatus = Kit.Text(go, "Status");
         w.detailedStatus = Kit.Text(go, "Detail");
         Kit.Button(go, "Toggle", w.ToggleWiFi, "WiFi on/off");
@@ -188,10 +192,6 @@ public static class ConnectionScene
             net.levels[i] = Kit.Named("signal" + i);
         w.ssidField.onEndEdit.AddListener(net.SetSSID);
 
-        // Password field folds away under its header.
-        var advanced = Kit.Obj(go, "Advanced", 800, 200);
-        advanced.AddComponent<LayoutElement>().preferredHeight = 200;
-        var drop = advanced.AddComponent<DropDown>();
         Kit.Button(go, "AdvancedHeader", drop.Toggle, "Advanced");
         Kit.Button(go, "Close", () => go.SetActive(false), "X");
         return go;

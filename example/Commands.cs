@@ -152,7 +152,7 @@ public static class ExampleHost
                 Input.gyro.attitude = new Quaternion(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
                 break;
             case "touches":
-                Input.touchCount = int.Parse(w[1]);
+                Input.SetTouches(Enumerable.Range(0, (w.Length - 1) / 2).Select(i => new Touch { position = new Vector2(F(w[1 + 2 * i]), F(w[2 + 2 * i])) }).ToArray());
                 break;
             case "wifi":
                 Robot.Set("phonewifi", w.Skip(1).ToArray());

@@ -64,7 +64,7 @@ namespace UnityEngine
         public Quaternion attitude { get; set; } = Quaternion.identity;
     }
 
-    // The host sets the phone's state: Input.acceleration = v; Input.gyro.attitude = q; Input.SetTouches(t0, t1, ...) or Input.touchCount = n (keeps the first touches, new ones at zero).
+    // The host sets the phone's state: Input.acceleration = v; Input.gyro.attitude = q; Input.SetTouches(t0, t1, ...).
     public static class Input
     {
         static Touch[] s_Touches = new Touch[0];
@@ -72,12 +72,6 @@ namespace UnityEngine
         public static Vector3 acceleration { get; set; } = new Vector3(0, 0, -1);
         public static Gyroscope gyro { get; } = new Gyroscope();
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
-        public static int touchCount
-        {
-            get { return s_Touches.Length; }
-            set { var t = new Touch[value]; Array.Copy(s_Touches, t, Math.Min(value, s_Touches.Length)); s_Touches = t; }
-        }
-        public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static void SetTouches(params Touch[] touches) { s_Touches = (Touch[])(touches ?? new Touch[0]).Clone(); }
     }
 

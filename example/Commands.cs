@@ -60,6 +60,7 @@ public static class ExampleHost
 
     public static string Run(params string[] lines)
     {
+        Setup();
         var old = Console.Out;
         var sw = new StringWriter();
         Console.SetOut(sw);

@@ -3,17 +3,12 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static ExampleHost;
 
 // Jobs 4, 6, 7, 8, 9, 10 (saving), 11 (start coding), 15 through the example's lines: the panel
 // editor ("test"), then a few rules those jobs rest on.
 public class EditorTests
 {
-    static string Run(params string[] lines)
-    {
-        ExampleHost.Setup();
-        return ExampleHost.Run(lines);
-    }
-
     // A fresh robot (robot lines applied), connected from the connection scene, then a new project.
     static string Editor(params string[] robot)
     {

@@ -3,17 +3,12 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static ExampleHost;
 
 // Jobs 1, 2, 5, 10 (cards), 11 (select), 12, 17, 20 through the example's lines in my_robot, then a
 // few rules those jobs rest on.
 public class MyRobotTests
 {
-    static string Run(params string[] lines)
-    {
-        ExampleHost.Setup();
-        return ExampleHost.Run(lines);
-    }
-
     // my_robot on the robot screen with a fresh robot (robot lines applied), connected if asked.
     static string MyRobot(bool connect, params string[] robot)
     {

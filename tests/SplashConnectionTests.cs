@@ -1,16 +1,11 @@
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static ExampleHost;
 
 // Jobs 13, 14, 18, 19, 21 through the example's lines: the splash scene and the connection scene.
 public class SplashConnectionTests
 {
-    static string Run(params string[] lines)
-    {
-        ExampleHost.Setup();
-        return ExampleHost.Run(lines);
-    }
-
     // A fresh robot, link down, then the given lines.
     static void Fresh(params string[] robot)
     {

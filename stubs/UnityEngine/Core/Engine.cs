@@ -25,10 +25,8 @@ namespace UnityEngine
         internal static int s_Frame;
         internal static double s_Time;
         public static float time { get { return (float)s_Time; } }
-        public static float unscaledTime { get { return (float)s_Time; } }
         public static float deltaTime { get { return 1f / 60f; } }
         public static float unscaledDeltaTime { get { return 1f / 60f; } }
-        public static int frameCount { get { return s_Frame; } }
     }
 
     internal static class Engine
@@ -41,12 +39,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
         internal static void Register(Component c) { s_Components.Add(c); }
-
-        internal static IEnumerable<GameObject> Objects()
-        {
-            foreach (var go in s_Objects.ToArray())
-                if (!go.m_Destroyed) yield return go;
-        }
 
         internal static IEnumerable<Component> Components()
         {
@@ -65,18 +57,6 @@ namespace UnityEngine
         {
             list.Add(t.m_GameObject);
             foreach (var c in t.m_Children) AddSubtree(c, list);
-        }
-
-        internal static bool MatchesPath(Transform t, string path)
-        {
-            bool rooted = path.StartsWith("/");
-            var parts = path.Trim('/').Split('/');
-            for (int i = parts.Length - 1; i >= 0; i--)
-            {
-                if (t == null || t.m_GameObject.name != parts[i]) return false;
-                t = t.m_Parent;
-            }
-            return !rooted || t == null;
         }
 
         internal static List<Object> FindAll(Type type)
@@ -340,12 +320,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in s_Coroutines)
-                if (co.m_Owner == owner && co.m_Routine == routine) co.m_Done = true;
-        }
-
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in s_Coroutines)
@@ -448,7 +422,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal IEnumerator m_Routine { get { var a = m_Stack.ToArray(); return a.Length > 0 ? a[a.Length - 1] : null; } }
         internal object m_Wait;
         internal double m_ResumeAt;
         internal int m_Frame;
@@ -464,19 +437,8 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get { return true; } }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 }

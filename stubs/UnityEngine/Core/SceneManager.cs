@@ -4,15 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         internal int m_Index;
         public string name { get { return m_Index >= 0 && m_Index < SceneManager.s_Names.Count ? SceneManager.s_Names[m_Index] : ""; } }
-        public int buildIndex { get { return m_Index; } }
-        public bool isLoaded { get { return m_Index >= 0 && m_Index == SceneManager.s_Active; } }
-        public bool IsValid() { return m_Index >= 0; }
         public override string ToString() { return name; }
     }
 

@@ -5,13 +5,6 @@ namespace UnityEngine.EventSystems
     {
         protected bool m_Used;
 
-        public virtual bool used { get { return m_Used; } }
-
-        public virtual void Use()
-        {
-            m_Used = true;
-        }
-
         public virtual void Reset()
         {
             m_Used = false;
@@ -29,20 +22,17 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public Vector2 screenPosition;
-
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public Vector2 position;
         public Vector2 delta;
         public Vector2 pressPosition;
         public int pointerId;
         public InputButton button;
-        public int clickCount;
         public bool dragging;
         public bool useDragThreshold = true;
         public Camera pressEventCamera;

@@ -18,19 +18,9 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            calls.Remove(call);
-        }
-
         protected Delegate[] Calls()
         {
             return calls.ToArray();
-        }
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
         }
     }
 
@@ -38,7 +28,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -51,7 +40,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -64,7 +52,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {

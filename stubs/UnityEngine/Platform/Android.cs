@@ -11,7 +11,6 @@ namespace UnityEngine
         internal object m_Target;
 
         internal AndroidJavaObject(object target) { m_Target = target; }
-        public AndroidJavaObject(string className, params object[] args) { }
 
         internal static AndroidJavaObject Wrap(object o) { return o == null ? null : o as AndroidJavaObject ?? new AndroidJavaObject(o); }
 
@@ -59,17 +58,7 @@ namespace UnityEngine
             return (T)Convert(v, typeof(T));
         }
 
-        public void Set<T>(string fieldName, T value)
-        {
-            var t = m_Target?.GetType();
-            var f = t?.GetField(fieldName, BindingFlags.Public | BindingFlags.Instance);
-            if (f != null) f.SetValue(m_Target, Convert(value, f.FieldType));
-            else t?.GetProperty(fieldName)?.SetValue(m_Target, value);
-        }
-
         public virtual T GetStatic<T>(string fieldName) { return default(T); }
-        public virtual void CallStatic(string methodName, params object[] args) { }
-        public virtual T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 
         public IntPtr GetRawObject() { return m_Target == null ? IntPtr.Zero : GCHandle.ToIntPtr(GCHandle.Alloc(m_Target)); }
 
@@ -100,8 +89,6 @@ namespace UnityEngine
         {
             return AndroidJavaObject.Wrap(AndroidJavaObject.InvokeByName(this, GetType(), methodName, args, BindingFlags.Public | BindingFlags.Instance));
         }
-
-        public virtual AndroidJavaObject Invoke(string methodName, AndroidJavaObject[] javaArgs) { return Invoke(methodName, (object[])javaArgs); }
     }
 
     public static class AndroidJNIHelper

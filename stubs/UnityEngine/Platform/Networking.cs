@@ -66,15 +66,11 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, "PUT") { downloadHandler = new DownloadHandlerBuffer(), uploadHandler = new UploadHandlerRaw(bodyData) };
         }
 
-        public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, System.Text.Encoding.UTF8.GetBytes(bodyData)); }
-
         public bool isDone { get { return m_Done; } }
         public bool isNetworkError { get { return m_Done && m_NetworkError; } }
         public bool isHttpError { get { return m_Done && !m_NetworkError && m_ResponseCode >= 400; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public long responseCode { get { return m_Done ? m_ResponseCode : 0; } }
-        public float uploadProgress { get { return m_Done ? 1f : m_Operation == null ? -1f : 0f; } }
-        public float downloadProgress { get { return m_Done ? 1f : m_Operation == null ? -1f : 0f; } }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

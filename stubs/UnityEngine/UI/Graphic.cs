@@ -18,8 +18,6 @@ namespace UnityEngine.UI
     {
         readonly List<UIVertex> vertices = new List<UIVertex>();
 
-        public int currentVertCount { get { return vertices.Count; } }
-
         public void Clear()
         {
             vertices.Clear();
@@ -29,11 +27,6 @@ namespace UnityEngine.UI
         {
             vertices.AddRange(verts);
         }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i)
-        {
-            vertex = vertices[i];
-        }
     }
 
     // Alpha a graphic was faded to with CrossFadeAlpha (taking effect at once).
@@ -41,7 +34,6 @@ namespace UnityEngine.UI
     {
         float alpha = 1;
 
-        public float GetAlpha() { return alpha; }
         public void SetAlpha(float alpha) { this.alpha = alpha; }
     }
 
@@ -112,7 +104,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced, Filled }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1;

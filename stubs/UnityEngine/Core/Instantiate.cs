@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         static readonly object Skip = new object();
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, bool place = false, Vector3 position = default(Vector3), Quaternion rotation = default(Quaternion))
+        internal static Object Clone(Object original, Transform parent)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -24,21 +24,7 @@ namespace UnityEngine
             go.name = srcGo.name + "(Clone)";
             var memo = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             foreach (var p in pairs) CopyFields(p.Key, p.Value, p.Key.GetType(), map, memo);
-            if (parent != null)
-            {
-                if (worldPositionStays)
-                {
-                    go.m_Transform.Attach(parent);
-                    go.m_Transform.position = srcGo.m_Transform.position;
-                    go.m_Transform.rotation = srcGo.m_Transform.rotation;
-                }
-                else go.m_Transform.Attach(parent);
-            }
-            if (place)
-            {
-                go.m_Transform.position = position;
-                go.m_Transform.rotation = rotation;
-            }
+            if (parent != null) go.m_Transform.Attach(parent);
             if (go.activeInHierarchy) Engine.Activate(go);
             return original is GameObject ? go : (Object)map[original];
         }

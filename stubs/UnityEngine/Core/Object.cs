@@ -37,8 +37,8 @@ namespace UnityEngine
         public override int GetHashCode() { return m_Id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
 
         public static void Destroy(Object obj) { Engine.Destroy(obj, 0); }
         public static void DontDestroyOnLoad(Object target)

@@ -118,12 +118,17 @@ public static class ExampleHost
                 break;
             case "drag":
                 var go = Get(w[1]);
+                bool hold = w[w.Length - 1] == "hold";
                 if (w[2] == "to")
-                    Drag(go, Center(Get(w[3])));
+                    Drag(go, Center(Get(w[3])), hold);
                 else if (w[2] == "by")
-                    Drag(go, Center(go) + new Vector2(F(w[3]), F(w[4])));
+                    Drag(go, Center(go) + new Vector2(F(w[3]), F(w[4])), hold);
                 else
-                    Drag(go, new Vector2(F(w[2]), F(w[3])));
+                    Drag(go, new Vector2(F(w[2]), F(w[3])), hold);
+                break;
+            case "release":
+                Up(held.Key, held.Value);
+                Hover(held.Value, null);
                 break;
             case "call":
                 var c = Get(w[1]).GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == w[2]);
@@ -292,8 +297,11 @@ public static class ExampleHost
         Up(go, ptr);
     }
 
-    // Press, ten drag steps a frame apart towards the point, release.
-    static void Drag(GameObject go, Vector2 to)
+    // The finger a held drag leaves on the screen, until a release line.
+    static KeyValuePair<GameObject, Pointer> held;
+
+    // Press, ten drag steps a frame apart towards the point, release unless held.
+    static void Drag(GameObject go, Vector2 to, bool hold)
     {
         var from = Center(go);
         var ptr = Down(go, from);
@@ -315,6 +323,11 @@ public static class ExampleHost
             }
             ExecuteEvents.Execute(ptr.drag, e, ExecuteEvents.dragHandler);
             Frame();
+        }
+        if (hold)
+        {
+            held = new KeyValuePair<GameObject, Pointer>(go, ptr);
+            return;
         }
         Up(go, ptr);
         Hover(ptr, null);

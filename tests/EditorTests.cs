@@ -99,13 +99,17 @@ public class EditorTests
         Assert.Matches("(?m)^Menu fill", o);
         Assert.Contains("run: 1", o);
 
-        o = Run("tap Motor(Clone)/Reverse", "drag Motor(Clone)/Slider/Track/Handle to Motor(Clone)/Slider/Max",
+        o = Run("tap Motor(Clone)/Reverse", "drag Motor(Clone)/Slider/Track/Handle to Motor(Clone)/Slider/Max hold",
             "tap Led(Clone)/OnOff", "drag Led(Clone)/Hue/Track/Handle to Led(Clone)/Hue/Max",
             "drag Servo(Clone)/Dial/Handle to Servo(Clone)/Dial/Left", "tap Screen(Clone)/Matrix", "frames 5", "outputs");
         Assert.Contains("motor 0: 100", o);
         Assert.Contains("led 0: mode 1 colour FF 00 00", o);
         Assert.Contains("servo 0: 60", o);
         Assert.Contains("screen 0: 00 00 00 00 10 00 00 00", o);
+        // A released slider goes back to 0; the dial turns right over the top.
+        o = Run("release", "drag Servo(Clone)/Dial/Handle by 150 150", "drag Servo(Clone)/Dial/Handle to Servo(Clone)/Dial/Right", "frames 5", "outputs");
+        Assert.Contains("motor 0: 0", o);
+        Assert.Contains("servo 0: -60", o);
         o = Run("tap Screen(Clone)/Rotate", "frames 5", "outputs");
         Assert.Contains("screen 0: 00 00 00 00 08 00 00 00", o);
         o = Run("tap Screen(Clone)/Reset", "tap Led(Clone)/OnOff", "frames 5", "outputs");
@@ -282,8 +286,17 @@ public class EditorTests
         Run("tap MotorEntry(Clone)", "tap TiltEntry(Clone)", "tap Play", "frames 40", "tap Tilt(Clone)/Toggle", "frames 2");
         var o = Run("drag Motor(Clone)/Slider/Track/Handle to Motor(Clone)/Slider/Max", "frames 5", "outputs");
         Assert.Contains("motor 0: 0", o);
-        o = Run("tap Tilt(Clone)/Toggle", "drag Motor(Clone)/Slider/Track/Handle to Motor(Clone)/Slider/Max", "frames 5", "outputs");
+
+        // Stop switches the tilt off: tilting the phone afterwards drives nothing.
+        o = Run("tap Stop", "frames 40", "gyro 0.1736 0 0 0.9848", "frames 10", "gyro 0 0 0 1", "outputs");
+        Assert.Contains("motor 0: 0", o);
+        Assert.Contains("motor 1: 0", o);
+
+        // With the tilt off the slider drives again, and Stop stops it while it is held.
+        o = Run("tap Play", "frames 40", "drag Motor(Clone)/Slider/Track/Handle to Motor(Clone)/Slider/Max hold", "frames 5", "outputs");
         Assert.Contains("motor 0: -100", o);
+        o = Run("tap Stop", "frames 40", "release", "outputs");
+        Assert.Contains("motor 0: 0", o);
     }
 
     [Fact]

@@ -103,7 +103,7 @@ public class RoboComponent : MonoBehaviour, IPointerDownHandler, IDragHandler, I
     {
         foreach (var behaviour in GetComponentsInChildren<Behaviour>(true))
         {
-            if (behaviour != this && behaviour is IEventSystemHandler)
+            if (behaviour != this && (behaviour is IEventSystemHandler || behaviour is TiltController))
                 behaviour.enabled = on;
         }
     }

@@ -18,7 +18,7 @@ public class ServoController : MonoBehaviour
         name.text = (component.componentIndex + 1).ToString();
     }
 
-    public void UpdateAngle(float angle)
+    public void UpdateAngle(float angle, int index)
     {
         sbyte value = (sbyte)Mathf.Round(angle / 150.0f * 100.0f);
         RemoteService.Instance.SetServo(component.componentIndex, value);

@@ -253,7 +253,6 @@ public static class EditorScene
         m.indicatorNegative = Filled(go, "Negative");
         m.name = Kit.Text(go, "Name");
         var s = Slider(go, "Slider", -1, 1, true);
-        s.resetToDefault = false;
         s.onValueChanged.AddListener(m.UpdateIndicators);
         var rev = Kit.Button(go, "Reverse", m.ToggleReverse);
         m.reverseIndicatorLeft = Kit.Text(rev.gameObject, "Left", "<");
@@ -269,9 +268,7 @@ public static class EditorScene
         sc.name = Kit.Text(go, "Name");
         var dial = Kit.Obj(go, "Dial", 300, 300).AddComponent<RoundSlider>();
         dial.handles = new[] { Kit.Image(dial.gameObject, "Handle", 60, 60).rectTransform };
-        var relay = go.AddComponent<Relay>();
-        relay.withFloat.AddListener(sc.UpdateAngle);
-        dial.onValueChanged.AddListener(relay.Call);
+        dial.onValueChanged.AddListener(sc.UpdateAngle);
         // Points around the dial to turn the handle to.
         foreach (var p in new[] { new Vector2(0, 0.5f), new Vector2(1, 0.5f) })
         {
@@ -439,21 +436,15 @@ public static class EditorScene
     }
 }
 
-// A scene's persistent call that code listeners cannot carry through Instantiate: a constant
-// argument (a settings row's motor), or an argument dropped (the dial's handle index).
+// A scene's persistent call with a constant argument (a settings row's motor), which code
+// listeners cannot carry through Instantiate.
 public class Relay : MonoBehaviour
 {
     public int arg;
     public UnityEvent<int> withInt = new UnityEvent<int>();
-    public UnityEvent<float> withFloat = new UnityEvent<float>();
 
     public void Call()
     {
         withInt.Invoke(arg);
-    }
-
-    public void Call(float value, int index)
-    {
-        withFloat.Invoke(value);
     }
 }

@@ -396,6 +396,8 @@ public static class ExampleHost
                 s.Append(" interactable=" + ((Selectable)c).interactable);
             if (c is LayoutElement)
                 s.Append(" height=" + ((LayoutElement)c).preferredHeight.ToString("0.#", Inv));
+            if (c is Renderer)
+                s.Append(" materials=" + string.Join(",", ((Renderer)c).materials.Select(m => Hex(m.GetColor("_Color")))));
         }
         Console.WriteLine(s);
         foreach (Transform child in t)

@@ -232,7 +232,7 @@ public class MyRobotTests
         Assert.Contains("Robo battery is low, please connect to the charger.", o);
         o = Run("frames 200", "robot send update 1", "frames 3", "print Canvas/Notification(Clone)");
         Assert.Contains("New firmware update is available.", o);
-        Assert.Equal(Color.green, Led());
+        Assert.Matches("MainBlock materials=(#[0-9A-F]{8},){6}#00FF00FF,", Run("print MainBlock"));
 
         o = Run("robot battery 80 2", "frames 3", "print ChargingCanvas", "print Canvas");
         Assert.Contains("RobotName fill=1.00 color=#FFFFFFFF input=\"Robo\"", o);
@@ -241,6 +241,14 @@ public class MyRobotTests
         Run("frames 80");
         var c = Led();
         Assert.True(Mathf.Approximately(c.g, c.r / 2) && c.b == 0 && c.a == c.r && c.a > 0 && c.a < 1, c.ToString());
+
+        // The link lost while charging: the main canvas comes back with the notification, and the
+        // robot is found again.
+        o = Run("robot drop", "frames 3", "print ChargingCanvas", "print Canvas");
+        Assert.DoesNotMatch("Exception|Error", o);
+        Assert.Contains("no object ChargingCanvas", o);
+        Assert.Contains("Your robot was disconnected.", o);
+        Assert.Contains("link connected", Run("frames 60", "outputs"));
 
         o = Run("tap ChargingDisconnect", "frames 3", "print ChargingCanvas", "print Robot", "outputs");
         Assert.Contains("no object ChargingCanvas", o);

@@ -107,7 +107,8 @@ public class SplashConnectionTests
         Connected("robot firmware 1.4.0", "robot available 1.5.0", "robot battery 80 2", "robot network HomeNet secret");
         var o = Run("tap OpenUpdate", "frames 2", "print UpdateDialog/Power/Ok");
         Assert.Contains("interactable=True", o);
-        o = Run("tap UpdateDialog/Power/Ok", "frames 5", "print UpdateDialog/WiFi");
+        // More than 30 s at the password: the robot's button is forgotten, the reconnection stays.
+        o = Run("tap UpdateDialog/Power/Ok", "frames 1850", "print UpdateDialog/WiFi");
         Assert.Contains("input=\"HomeNet\"", o);
         o = Run("type UpdateDialog/WiFi/Password secret", "tap UpdateDialog/WiFi/Connect", "frames 70", "print UpdateDialog/Update");
         Assert.Contains("Downloading the update (0.2/1.0MB)", o);

@@ -68,6 +68,8 @@ public static class ConnectionScene
         open.gameObject.AddComponent<LayoutElement>().preferredWidth = 160;
         open.gameObject.AddComponent<LayoutElementScaler>();
         Kit.Obj(canvas, "BugReport").AddComponent<BugReport>();
+        // Reconnects after the older dialog's install, as the dialog's text promises.
+        Shared.Reconnection(canvas);
 
         canvas.SetActive(true);
     }

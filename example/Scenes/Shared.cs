@@ -6,10 +6,11 @@ using UnityEngine.UI;
 public static class Shared
 {
     // All of them; call while the scene's main canvas is still inactive, before other canvases
-    // are made (NotificationManager shows on the first canvas it finds).
+    // are made (NotificationManager shows on the first canvas it finds). The managers are a root
+    // object, so they stay active while the charging screen hides the main canvas.
     public static void Build(GameObject canvas)
     {
-        var managers = Kit.Obj(canvas, "Managers");
+        var managers = Kit.Obj((GameObject)null, "Managers");
         Notifications(managers);
         var icons = Icons(canvas);
         var r = Reconnection(managers);

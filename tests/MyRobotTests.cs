@@ -178,7 +178,7 @@ public class MyRobotTests
         var o = Run("print Update0");
         Assert.Contains("Text text=\"Update\"", o);
         Assert.Contains("UsbUpdate (inactive)", o);
-        o = Run("tap WiFiUpdate", "tap Power2", "frames 2", "print WiFi3", "wifi ROBO-OTA", "focus true", "frames 2", "print Update2");
+        o = Run("tap WiFiUpdate", "wait 2000", "frames 120", "tap Power2", "frames 2", "print WiFi3", "wifi ROBO-OTA", "focus true", "frames 2", "print Update2");
         Assert.Contains("WiFi3\n", o.Replace("\r", ""));
         Assert.Contains("Update2\n", o.Replace("\r", ""));
         for (int i = 0; i < 1000 && !o.Contains("Put upload complete!"); i++)
@@ -189,6 +189,7 @@ public class MyRobotTests
         o += Run("frames 200", "print Update3", "outputs");
         Assert.Contains("Update3\n", o.Replace("\r", ""));
         Assert.Contains("firmware 2.2.0", o);
+        Assert.Contains("upload: 1024 bytes", o);
         Run("tap Done");
     }
 

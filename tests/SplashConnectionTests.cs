@@ -166,14 +166,18 @@ public class SplashConnectionTests
         Assert.Contains("interactable=False", o);
         o = Run("robot battery 80 2", "frames 5", "print FactoryTest/Charging/Done");
         Assert.Contains("interactable=True", o);
-        o = Run("tap FactoryTest/Charging/Done", "wifi ROBO-OTA", "focus true", "print FactoryTest/OTA");
+        // The upload is refused until the robot is asked for it.
+        o = Run("tap FactoryTest/Charging/Done", "wait 2000", "frames 120", "outputs");
+        Assert.Contains("firmware 2.1.0", o);
+        o = Run("tap FactoryTest/OTA/WiFiSettings", "wifi ROBO-OTA", "focus true", "print FactoryTest/OTA");
         Assert.Contains("更新 - updating", o);
         o = Run("frames 2");
         for (int i = 0; i < 1000 && !o.Contains("Put upload complete!"); i++)
             o += Run("wait 10", "frames 1");
-        o += Run("frames 400", "print FactoryTest/OTA");
+        o += Run("frames 400", "print FactoryTest/OTA", "outputs");
         Assert.Contains("Put upload complete!", o);
         Assert.Contains("更新成功 - update successful", o);
+        Assert.Contains("upload: 1024 bytes", o);
         Assert.DoesNotContain("LongTest (inactive)", o);
         o = Run("tap FactoryTest/OTA/LongTest", "frames 2", "outputs", "print FactoryTest");
         Assert.Contains("long test: 100 min", o);

@@ -47,6 +47,7 @@ public class RoboPhone
     byte[] config, sounds, irs;
     byte capacity, mode, loudness, userSounds, wifiStatus;
     uint downloadSize, fileLength;
+    long uploaded;
     Update update;
     List<byte> fileData;
     Dictionary<int, int> sensors;
@@ -88,6 +89,7 @@ public class RoboPhone
         netSsid = "HomeNet";
         netPassword = "secret";
         downloadSize = 1048576;
+        uploaded = 0;
         update = Update.Idle;
         fileName = null;
         sensors = new Dictionary<int, int>();
@@ -116,7 +118,8 @@ public class RoboPhone
         return uploadUrl;
     }
 
-    // The robot's own Wi-Fi upload endpoint: a whole PUT body installs the available firmware.
+    // The robot's own Wi-Fi upload endpoint: while the robot is on and waits for an upload, a whole
+    // PUT body installs the available firmware; anything else is refused, so the app tries again.
     void Listen()
     {
         while (true)
@@ -125,9 +128,15 @@ public class RoboPhone
             var body = new MemoryStream();
             context.Request.InputStream.CopyTo(body);
             bool whole = context.Request.HttpMethod == "PUT" && body.Length > 0 && body.Length == context.Request.ContentLength64;
-            context.Response.StatusCode = whole ? 200 : 400;
+            bool accepted = whole && online && update == Update.AwaitUpload;
+            if (accepted)
+            {
+                update = Update.Idle;
+                uploaded = body.Length;
+            }
+            context.Response.StatusCode = accepted ? 200 : whole ? 503 : 400;
             context.Response.Close();
-            if (whole)
+            if (accepted)
                 Later(1, Install);
         }
     }
@@ -587,7 +596,8 @@ public class RoboPhone
         }
     }
 
-    // What the robot was told: link, motors, servos, LEDs, screen rows, commands, program steps, files.
+    // What the robot was told: link, motors, servos, LEDs, screen rows, commands, program steps, files,
+    // the firmware upload it accepted.
     public string Outputs()
     {
         var s = new StringBuilder();
@@ -607,6 +617,8 @@ public class RoboPhone
             s.AppendLine("step " + t);
         foreach (var f in files)
             s.AppendLine("file " + f);
+        if (uploaded > 0)
+            s.AppendLine("upload: " + uploaded + " bytes");
         return s.ToString();
     }
 }

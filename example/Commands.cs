@@ -129,6 +129,7 @@ public static class ExampleHost
             case "release":
                 Up(held.Key, held.Value);
                 Hover(held.Value, null);
+                held = default;
                 break;
             case "call":
                 var c = Get(w[1]).GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == w[2]);

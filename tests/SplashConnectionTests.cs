@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static ExampleHost;
 
@@ -113,9 +116,21 @@ public class SplashConnectionTests
         o = Run("type UpdateDialog/WiFi/Password secret", "tap UpdateDialog/WiFi/Connect", "frames 70", "print UpdateDialog/Update");
         Assert.Contains("Downloading the update (0.2/1.0MB)", o);
         Assert.Contains("Fill fill=0.20", o);
+        // The progress bar's sprite from one half of its texture: UVs in the texture's 0-1 space.
+        var bar = Find("UpdateDialog/Update/Progress/Bar").GetComponent<SlicedSprite>();
+        bar.sprite = Sprite.Create(new Texture2D(64, 32), new Rect(32, 0, 32, 32), Vector2.zero);
+        bar.fillB = 1;
+        Canvas.ForceUpdateCanvases();
+        var quad = (List<UIVertex>)typeof(VertexHelper).GetField("vertices", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar.vertexHelper);
+        Assert.Equal(new[] { new Vector2(0.5f, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0.5f, 1) }, quad.Select(v => v.uv0));
         o = Run("frames 400", "print UpdateDialog/Update/Message", "outputs");
         Assert.Contains("Update successfully installed!", o);
         Assert.Contains("firmware 1.5.0", o);
+
+        // Cancelled while it waits for the charger: plugging it in later installs nothing.
+        o = Run("robot available 1.6.0", "tap OpenUpdate", "frames 2", "tap UpdateDialog/Power/Ok", "frames 40", "robot battery 80 0", "frames 120", "print UpdateDialog/Update/Message");
+        Assert.Contains("has been unplugged", o);
+        Assert.Contains("firmware 1.5.0", Run("tap UpdateDialog/Update/Cancel", "robot battery 80 2", "frames 400", "outputs"));
 
         // USB update: mount, copy page, unmount, and the finish page once the robot is back.
         Run("robot firmware 1.5.0", "robot available 1.6.0", "tap OpenUSB", "frames 2", "tap USBUpdate/Main/Mount", "tap USBUpdate/Main/Next", "frames 40");

@@ -75,8 +75,8 @@ public class ColorWheel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 
 		if (handle != null)
 		{
-			// A drag starts only when the press point converts into the handle's local space.
-			if (RectTransformUtility.ScreenPointToLocalPointInRectangle(handle, eventData.position, eventData.pressEventCamera, out var localCursor))
+			// A drag starts only when the press point lands inside the handle's rect.
+			if (RectTransformUtility.ScreenPointToLocalPointInRectangle(handle, eventData.position, eventData.pressEventCamera, out var localCursor) && handle.rect.Contains(localCursor))
 			{
 				drag = true;
 				pointerId = eventData.pointerId;

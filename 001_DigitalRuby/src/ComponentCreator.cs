@@ -123,7 +123,7 @@ public class ComponentCreator : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 			selectable.enabled = false;
 			selectable.enabled = true;
 
-			component = null;
+			this.component = null;
 
 			HideButton(false);
 		}

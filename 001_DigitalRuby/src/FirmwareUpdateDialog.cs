@@ -271,6 +271,9 @@ public class FirmwareUpdateDialog : MonoBehaviour
 
     public void Cancel()
     {
+        wannaInstall = false;
+        updating = false;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
         RoboInterface.FirmwareUpdate(false, false);
         CloseAllDialogs();
         gameObject.SetActive(false);

@@ -72,13 +72,16 @@ public class Grid : UIBehaviour {
 		int h = Mathf.FloorToInt(parentHeight / cellSize);
 		float nw = w * cellSize;
 		float nh = h * cellSize;
-		if (w <= 0 || h <= 0 || (w == width_ && h == height_)) {
+		if (w <= 0 || h <= 0) {
+			return false;
+		}
+		rectTransform.sizeDelta = originalSizeDelta + new Vector2(nw - parentWidth, nh - parentHeight);
+		if (w == width_ && h == height_) {
 			return false;
 		}
 		width_ = w;
 		height_ = h;
 		cells = new bool[height_, width_];
-		rectTransform.sizeDelta = originalSizeDelta + new Vector2(nw - parentWidth, nh - parentHeight);
 		return true;
 	}
 
@@ -159,16 +162,17 @@ public class Grid : UIBehaviour {
 	}
 
 	/// <summary>
-	/// Searches in rings of growing distance i around (x, y), up to width_ - 1. j walks along each
-	/// ring, and k turns the step through four directions. For i = 1 the offsets tried are (1,0),
-	/// (0,1), (-1,0), (0,-1), then (1,1), (-1,1), (-1,-1), (1,-1). On success it only stores x and
-	/// y on the component; it does not take the cells.
+	/// Searches in rings of growing distance i around (x, y), up to width_ - 1. j walks out from the
+	/// middle of each side, 0, 1, -1, 2, -2 … i, and k turns the step through four directions. For
+	/// i = 1 the offsets tried are (1,0), (0,1), (-1,0), (0,-1), then (1,1), (-1,1), (-1,-1), (1,-1).
+	/// On success it only stores x and y on the component; it does not take the cells.
 	/// </summary>
 	public bool FindNearestEmpty(int x, int y, RoboComponent component) {
 		int[,] leftDown = new int[,] { {  1,  0 }, {  0, -1 }, { -1,  0 }, { 0, 1 } };
 		int[,] rightUp =  new int[,] { {  0,  1 }, {  1,  0 }, {  0, -1 }, { -1, 0 } };
 		for (int i = 0; i < width_; i++) {
-			for (int j = 0; j <= i; j++) {
+			for (int n = 0; n < Mathf.Max(1, 2 * i); n++) {
+				int j = n % 2 == 1 ? (n + 1) / 2 : -n / 2;
 				for (int k = 0; k < 4; k++) {
 					int dx = leftDown[k, 0] * i + leftDown[k, 1] * j;
 					int dy = rightUp[k, 0] * i + rightUp[k, 1] * j;

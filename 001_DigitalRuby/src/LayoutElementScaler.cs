@@ -27,6 +27,5 @@ public class LayoutElementScaler : MonoBehaviour {
 	private void Refresh() {
 		element.preferredWidth = width * transform.localScale.x;
 		element.preferredHeight = height * transform.localScale.y;
-		Debug.Break();
 	}
 }

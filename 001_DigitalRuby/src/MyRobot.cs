@@ -126,7 +126,7 @@ public class MyRobot : MonoBehaviour {
 
 	void SetLoudness(int value)
 	{
-		loudnessSlider.value = value / 10;
+		loudnessSlider.value = value / 10f;
 
 		loudnessButton.sprite = value > 0 ? outlineRegular : outlineCrossed;
 

@@ -206,6 +206,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
 			www = UnityWebRequest.Get(path);
 			yield return www.SendWebRequest();
 			data = www.downloadHandler.data;
+			www.Dispose();
 		}
 		else
 		{
@@ -223,12 +224,14 @@ public class NewFirmwareUpdate : MonoBehaviour {
 				if (www.isNetworkError || www.isHttpError)
 				{
 					Debug.Log("error: " + www.error + " code: " + www.responseCode);
+					www.Dispose();
 					break;
 				}
 
 				if (www.isDone)
 				{
 					Debug.Log("Put upload complete!");
+					www.Dispose();
 					yield break;
 				}
 

@@ -131,6 +131,7 @@ public class NewTestScenario : MonoBehaviour {
 			www = UnityWebRequest.Get(path);
 			yield return www.SendWebRequest();
 			data = www.downloadHandler.data;
+			www.Dispose();
 		}
 		else
 		{
@@ -147,10 +148,12 @@ public class NewTestScenario : MonoBehaviour {
 			if (www.isNetworkError || www.isHttpError)
 			{
 				Debug.Log("error: " + www.error + " code: " + www.responseCode);
+				www.Dispose();
 			}
 			else
 			{
 				Debug.Log("Put upload complete!");
+				www.Dispose();
 				break;
 			}
 		}

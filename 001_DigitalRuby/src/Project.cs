@@ -76,7 +76,7 @@ public class Project
 		{
 			try
 			{
-				FileStream stream = File.Open(file, FileMode.Open);
+				using FileStream stream = File.Open(file, FileMode.Open);
 				XmlSerializer serializer = new XmlSerializer(typeof(ProjectXml));
 				ProjectXml project = (ProjectXml)serializer.Deserialize(stream);
 				project.path = file;

@@ -15,7 +15,8 @@ public class SlicedSprite : Graphic
 	protected override void OnPopulateMesh(VertexHelper vh)
 	{
 		var bounds = GetPixelAdjustedRect();
-		var spriteBounds = sprite.rect;
+		var texture = mainTexture;
+		var spriteBounds = sprite == null ? new Rect(0, 0, texture.width, texture.height) : sprite.rect;
 		var vertex = new UIVertex[4];
 
 		for (var i = 0; i < 4; i++)
@@ -34,10 +35,10 @@ public class SlicedSprite : Graphic
 		vertex[2].position = new Vector2(bounds.xMin + bounds.width * f2, bounds.yMax);
 		vertex[3].position = new Vector2(bounds.xMin + bounds.width * f1, bounds.yMax);
 
-		vertex[0].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f1) / spriteBounds.width, spriteBounds.yMin / spriteBounds.height);
-		vertex[1].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f2) / spriteBounds.width, spriteBounds.yMin / spriteBounds.height);
-		vertex[2].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f2) / spriteBounds.width, spriteBounds.yMax / spriteBounds.height);
-		vertex[3].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f1) / spriteBounds.width, spriteBounds.yMax / spriteBounds.height);
+		vertex[0].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f1) / texture.width, spriteBounds.yMin / texture.height);
+		vertex[1].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f2) / texture.width, spriteBounds.yMin / texture.height);
+		vertex[2].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f2) / texture.width, spriteBounds.yMax / texture.height);
+		vertex[3].uv0 = new Vector2((spriteBounds.xMin + spriteBounds.width * f1) / texture.width, spriteBounds.yMax / texture.height);
 
 		vh.Clear();
 		vh.AddUIVertexQuad(vertex);

@@ -78,6 +78,7 @@ public class Workspace : MonoBehaviour {
             var www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
             contents = www.downloadHandler.text;
+            www.Dispose();
         } else {
             contents = File.ReadAllText(path);
         }

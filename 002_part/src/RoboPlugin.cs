@@ -35,6 +35,9 @@ public static class RoboPlugin
 
     static RoboPlugin()
     {
+        // The runner makes its scene object on first use: here, on the main thread, before any
+        // plugin callback can reach it.
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(UnityThreadRunner).TypeHandle);
         using (var actClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
             activity = actClass.GetStatic<AndroidJavaObject>("currentActivity");
@@ -46,27 +49,27 @@ public static class RoboPlugin
     [MonoPInvokeCallback(typeof(DeviceDiscoveredEventHandler))]
     public static void onDeviceDiscovered(string identifier, string name)
     {
-        if (!names.ContainsKey(identifier)) names[identifier] = name.StartsWith("RW_") ? name.Substring(3) : name;
-        if (DeviceDiscoveredEvent != null) UnityThreadRunner.AddCommand(() => DeviceDiscoveredEvent(identifier, name));
+        lock (names) { if (!names.ContainsKey(identifier)) names[identifier] = name.StartsWith("RW_") ? name.Substring(3) : name; }
+        if (DeviceDiscoveredEvent != null) UnityThreadRunner.AddCommand(() => DeviceDiscoveredEvent?.Invoke(identifier, name));
     }
 
     [MonoPInvokeCallback(typeof(ServicesDiscoveredEventHandler))]
     public static void onServicesDiscovered()
     {
-        if (ServicesDiscoveredEvent != null) UnityThreadRunner.AddCommand(() => ServicesDiscoveredEvent());
+        if (ServicesDiscoveredEvent != null) UnityThreadRunner.AddCommand(() => ServicesDiscoveredEvent?.Invoke());
     }
 
     [MonoPInvokeCallback(typeof(CharacteristicsDiscoveredEventHandler))]
     public static void onCharacteristicsDiscovered()
     {
-        if (CharacteristicsDiscoveredEvent != null) UnityThreadRunner.AddCommand(() => CharacteristicsDiscoveredEvent());
+        if (CharacteristicsDiscoveredEvent != null) UnityThreadRunner.AddCommand(() => CharacteristicsDiscoveredEvent?.Invoke());
     }
 
     [MonoPInvokeCallback(typeof(ConnectionStateChangedEventHandler))]
     public static void onConnectionStateChanged(int state)
     {
         connectionState = state;
-        if (ConnectionStateChangedEvent != null) UnityThreadRunner.AddCommand(() => ConnectionStateChangedEvent(state));
+        if (ConnectionStateChangedEvent != null) UnityThreadRunner.AddCommand(() => ConnectionStateChangedEvent?.Invoke(state));
     }
 
     [MonoPInvokeCallback(typeof(DataReceivedEventHandler))]
@@ -75,13 +78,13 @@ public static class RoboPlugin
         if (data == null || size <= 0) return;
 
         RoboInterface.ReceiveData(data, size);
-        if (DataReceivedEvent != null) UnityThreadRunner.AddCommand(() => DataReceivedEvent(data, size));
+        if (DataReceivedEvent != null) UnityThreadRunner.AddCommand(() => DataReceivedEvent?.Invoke(data, size));
     }
 
     [MonoPInvokeCallback(typeof(DataTransmittedEventHandler))]
     public static void onDataTransmitted(int counter)
     {
-        if (DataTransmittedEvent != null) UnityThreadRunner.AddCommand(() => DataTransmittedEvent(counter));
+        if (DataTransmittedEvent != null) UnityThreadRunner.AddCommand(() => DataTransmittedEvent?.Invoke(counter));
     }
 
     public static IEnumerator ImitateConnection()
@@ -141,9 +144,9 @@ public static class RoboPlugin
 
     public static string LastDevice { get { return lastDevice; } }
     public static string LastName { get {
-        return (lastDevice != null && names.ContainsKey(lastDevice)) ? names[lastDevice] : "Robo";
+        lock (names) return (lastDevice != null && names.ContainsKey(lastDevice)) ? names[lastDevice] : "Robo";
     }
-        set { names[lastDevice] = value; }
+        set { lock (names) names[lastDevice] = value; }
     }
 
     public static void ConnectDevice(string identifier)

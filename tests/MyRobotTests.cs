@@ -239,9 +239,14 @@ public class MyRobotTests
         Assert.Contains("RobotName fill=1.00 color=#FFFFFFFF input=\"Robo\"", o);
         Assert.Contains("NewHelp fill", o);
         Assert.Contains("no object Canvas", o);
+        // Two samples 45 frames apart: both orange at the same strength, and never the same.
         Run("frames 80");
         var c = Led();
-        Assert.True(Mathf.Approximately(c.g, c.r / 2) && c.b == 0 && c.a == c.r && c.a > 0 && c.a < 1, c.ToString());
+        Run("frames 45");
+        var d = Led();
+        foreach (var x in new[] { c, d })
+            Assert.True(Mathf.Approximately(x.g, x.r / 2) && x.b == 0 && x.a == x.r, x.ToString());
+        Assert.NotEqual(c.a, d.a);
 
         // The link lost while charging: the main canvas comes back with the notification, and the
         // robot is found again.

@@ -239,7 +239,7 @@ public class MyRobotTests
         Assert.Contains("RobotName fill=1.00 color=#FFFFFFFF input=\"Robo\"", o);
         Assert.Contains("NewHelp fill", o);
         Assert.Contains("no object Canvas", o);
-        // Two samples 45 frames apart: both orange at the same strength, and never the same.
+        // Two samples 45 frames apart: each is orange faded by its own alpha, and the two differ.
         Run("frames 80");
         var c = Led();
         Run("frames 45");

@@ -38,7 +38,7 @@ public class ChargingScreen : MonoBehaviour
     }
 	private void RoboPlugin_ConnectionStateChangedEvent(int state)
 	{
-		if(state == 0)
+		if(state == RoboPlugin.StateDisconnected)
 			CheckThings();
 	}
 	void OnEnable()
@@ -51,7 +51,7 @@ public class ChargingScreen : MonoBehaviour
 	}
     void CheckThings()
     {
-        bool canShow = (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == 2;
+        bool canShow = (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == RoboPlugin.StateConnected;
 		
         canvas.gameObject.SetActive(canShow);
         if (hide != null)

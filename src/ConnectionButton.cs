@@ -1,6 +1,6 @@
 /*
  * Connects to a device and retries on failure: Connect allows three tries and swaps the button for
- * a spinner, and each state-0 report uses a try and reconnects until none remain.
+ * a spinner, and each disconnected report uses a try and reconnects until none remain.
  */
 using UnityEngine;
 
@@ -36,7 +36,7 @@ public class ConnectionButton : MonoBehaviour
 	{
 		// Other states are ignored. Three failures in a row mean three connect calls, after which
 		// the button comes back.
-		if (state == 0)
+		if (state == RoboPlugin.StateDisconnected)
 		{
 			attempts--;
 

@@ -139,7 +139,7 @@ public class ConnectionManager : MonoBehaviour
 
     void Update()
     {
-        if (scanning && Time.time - startScanTime >= 10f && RoboPlugin.ConnectionState == 0)
+        if (scanning && Time.time - startScanTime >= 10f && RoboPlugin.ConnectionState == RoboPlugin.StateDisconnected)
         {
             StopScan();
             StartScan();

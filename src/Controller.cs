@@ -52,9 +52,9 @@ public class Controller : MonoBehaviour
     {
         switch (s)
         {
-            case 0: state.text = "disconnected"; break;
-            case 1: state.text = "connecting"; break;
-            case 2: state.text = "connected"; break;
+            case RoboPlugin.StateDisconnected: state.text = "disconnected"; break;
+            case RoboPlugin.StateConnecting: state.text = "connecting"; break;
+            case RoboPlugin.StateConnected: state.text = "connected"; break;
         }
     }
 

@@ -23,7 +23,7 @@ public class FileTransfer
 	{
 		RoboPlugin.ConnectionStateChangedEvent += (int state) =>
 		{
-			if(state == 0)
+			if(state == RoboPlugin.StateDisconnected)
 			{
 				foreach(var transfer in order)
 				{

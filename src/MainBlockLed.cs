@@ -20,11 +20,11 @@ public class MainBlockLed : MonoBehaviour {
 	}
 	
 	void Update() {
-		// With Robo_2 set, the light is green, except when batteryMode is 2 or 3 and
-		// ConnectionState is 2. Then it pulses orange.
+		// With Robo_2 set, the light is green, except when batteryMode is 2 or 3 and the robot is
+		// connected. Then it pulses orange.
 		if (RoboInterface.Robo_2) {
 			if (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) {
-				if (RoboPlugin.ConnectionState == 2) {
+				if (RoboPlugin.ConnectionState == RoboPlugin.StateConnected) {
 					// |sin(t·π/3)| repeats every 3 seconds, so the light fades from clear to
 					// orange and back once per 3 seconds.
 					float k = Mathf.Abs(Mathf.Sin(Time.time * Mathf.PI / 3));
@@ -38,7 +38,7 @@ public class MainBlockLed : MonoBehaviour {
 		}
 		// Without Robo_2, the same condition shows solid red; otherwise the light is yellow.
 		if (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) {
-			if (RoboPlugin.ConnectionState == 2) {
+			if (RoboPlugin.ConnectionState == RoboPlugin.StateConnected) {
 				material.SetColor("_Color", red);
 				return;
 			}

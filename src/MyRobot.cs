@@ -285,7 +285,7 @@ public class MyRobot : MonoBehaviour {
 		bool show = false;
 		if (RoboInterface.Robo_2)
 		{
-			show = new Version(RoboInterface.firmwareVersion).CompareTo(new Version("2.2.0")) < 0;
+			show = new Version(RoboInterface.firmwareVersion).CompareTo(new Version(RoboInterface.LastRoboVersion)) < 0;
 		}
 		else
 		{		

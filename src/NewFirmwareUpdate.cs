@@ -268,7 +268,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
 				StopCoroutine(coroutine);
 				coroutine = null;
 
-				if (version == "2.2.0")
+				if (version == RoboInterface.LastRoboVersion)
 					ShowScreen(updateScreen[3]);
 				else
 					ShowScreen(updateScreen[4]);
@@ -361,10 +361,10 @@ public class NewFirmwareUpdate : MonoBehaviour {
 	{
 		ignoreFirstDisconnected = true;
 
-		RoboInterface.SetWiFiManager(0);
+		RoboInterface.SetWiFiManager((byte)RoboInterface.WiFiManagerCommand.Disconnect);
 		RoboInterface.SetWiFiSSID(wifiSSID.text);
 		RoboInterface.SetWiFiPassword(wifiPassword.text);
-		RoboInterface.SetWiFiManager(1);
+		RoboInterface.SetWiFiManager((byte)RoboInterface.WiFiManagerCommand.Connect);
 
 		wifiSpinner.SetActive(true);
 		wifiConnect.interactable = false;
@@ -420,36 +420,36 @@ public class NewFirmwareUpdate : MonoBehaviour {
 
 	private void FirmwareUpdateStatusChanged(byte status)
 	{
-		switch (status)
+		switch ((RoboInterface.FirmwareUpdateStatus)status)
 		{
-			case 0:
+			case RoboInterface.FirmwareUpdateStatus.NoUpdate:
 				wifiDownloadMessage.text = "No update available.";
 				break;
-			case 1:
+			case RoboInterface.FirmwareUpdateStatus.Connecting:
 				wifiDownloadMessage.text = "Connecting to the Brightbuild server.";
 				break;
-			case 2:
+			case RoboInterface.FirmwareUpdateStatus.Downloading:
 				wifiDownloadMessage.text = "Downloading the update.";
 				break;
-			case 3:
+			case RoboInterface.FirmwareUpdateStatus.PendingInstall:
 				updateStarted = true;
 				RoboInterface.FirmwareUpdate(true, true);
 				ShowScreen(updateScreen[2]);
 				FakeProgress();
 				break;
-			case 4:
+			case RoboInterface.FirmwareUpdateStatus.Done:
 				wifiDownloadMessage.text = "Update successfully installed!";
 				break;
-			case 5:
+			case RoboInterface.FirmwareUpdateStatus.BadPowerSource:
 				wifiDownloadMessage.text = "Your Robo is not connected to power source, please connect it!";
 				break;
-			case 6:
+			case RoboInterface.FirmwareUpdateStatus.ConnectionFailed:
 				wifiDownloadMessage.text = "Unable to connect to the Brightbuild server. Check your internet connection and try again.";
 				break;
-			case 7:
+			case RoboInterface.FirmwareUpdateStatus.DownloadFailed:
 				wifiDownloadMessage.text = "Download interrupted, please try again!";
 				break;
-			case 8:
+			case RoboInterface.FirmwareUpdateStatus.CheckSumFailed:
 				wifiDownloadMessage.text = "Failed to install update, please try again!";
 				break;
 		}

@@ -83,7 +83,7 @@ public class NewTestScenario : MonoBehaviour {
 		{
 			spinner.SetActive(false);
 
-			if (version == "2.2.0")
+			if (version == RoboInterface.LastRoboVersion)
 			{
 				if (oldVersion == null)
 				{

@@ -56,9 +56,9 @@ public class ReconnectionManager : MonoBehaviour
 
     void StateChanged(int state)
     {
-        if (enabled && state == 0)
+        if (enabled && state == RoboPlugin.StateDisconnected)
         {
-            if (oldState == 2 && disconnectIcon != null)
+            if (oldState == RoboPlugin.StateConnected && disconnectIcon != null)
             {
                 NotificationManager.Instance.Notify(
                     "Your robot was disconnected.", 2f, new Transform[] { disconnectIcon }, null);

@@ -58,7 +58,7 @@ public class WiFiDialog : MonoBehaviour
 	public void ToggleWiFi()
 	{
 		wifiEnabled = !wifiEnabled;
-		RoboInterface.SetWiFiManager((byte) (wifiEnabled ? 1 : 0));
+		RoboInterface.SetWiFiManager((byte)(wifiEnabled ? RoboInterface.WiFiManagerCommand.Connect : RoboInterface.WiFiManagerCommand.Disconnect));
 	}
 
 	public void SendInfo()

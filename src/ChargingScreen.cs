@@ -20,7 +20,7 @@ public class ChargingScreen : MonoBehaviour
 		RoboPlugin.ConnectionStateChangedEvent += RoboPlugin_ConnectionStateChangedEvent;
 
         batteryLevel.color = new Color32(0x01, 0xA3, 0x7C, 0xFF);
-		CheckThings();
+		RefreshVisibility();
     }
     void OnDestroy()
     {
@@ -34,22 +34,22 @@ public class ChargingScreen : MonoBehaviour
 	}
     private void RoboInterface_BatteryEvent(byte capacity, byte mode)
     {
-		CheckThings();
+		RefreshVisibility();
     }
 	private void RoboPlugin_ConnectionStateChangedEvent(int state)
 	{
 		if(state == RoboPlugin.StateDisconnected)
-			CheckThings();
+			RefreshVisibility();
 	}
 	void OnEnable()
 	{
-		CheckThings();
+		RefreshVisibility();
 	}
 	void OnDisable()
 	{
-		CheckThings();
+		RefreshVisibility();
 	}
-    void CheckThings()
+    void RefreshVisibility()
     {
         bool canShow = (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == RoboPlugin.StateConnected;
 		

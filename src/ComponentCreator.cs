@@ -135,7 +135,7 @@ public class ComponentCreator : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	}
 
 
-	private IEnumerator StupidProcedure()
+	private IEnumerator CreateInGrid()
 	{
 		yield return new WaitForEndOfFrame();
 

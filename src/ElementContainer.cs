@@ -10,10 +10,10 @@ public class ElementContainer : MonoBehaviour
 
 	public void RefreshElements(byte[] available)
     {
-        ComponentCreator[] createds = GetComponentsInChildren<ComponentCreator>();
+        ComponentCreator[] creators = GetComponentsInChildren<ComponentCreator>();
         Transform[] transforms = new Transform[available.Length * 8];
 
-        foreach(ComponentCreator creator in createds)
+        foreach(ComponentCreator creator in creators)
         {
             transforms[creator.componentIndex] = creator.transform.parent;
         }

@@ -26,22 +26,22 @@ public class JoystickSettings : Settings
 
 	public void ToggleRotation(int index)
 	{
-		var sl = (MotorSetup) data;
-		var rot = sl.GetRotation(index);
+		var setup = (MotorSetup) data;
+		var rot = setup.GetRotation(index);
 		if (rot == MotorController.Rotation.Left)
 			rot = MotorController.Rotation.Ignore;
 		else if (rot == MotorController.Rotation.Ignore)
 			rot = MotorController.Rotation.Right;
 		else if (rot == MotorController.Rotation.Right)
 			rot = MotorController.Rotation.Left;
-		sl.SetRotation(index, rot);
+		setup.SetRotation(index, rot);
 		RefreshButton(index);
 	}
 
 	public void ToggleReverse()
 	{
-		var sl = (MotorSetup) data;
-		sl.reverse = !sl.reverse;
+		var setup = (MotorSetup) data;
+		setup.reverse = !setup.reverse;
 		RefreshReverse();
 	}
 
@@ -52,8 +52,8 @@ public class JoystickSettings : Settings
 
 	private IEnumerator DemoCoroutine(int index)
 	{
-		var sl = (MotorSetup) data;
-		var rot = sl.GetRotation(index);
+		var setup = (MotorSetup) data;
+		var rot = setup.GetRotation(index);
 		// Assure all other motors are stopped
 		for (var i = 0; i < Module.NumberForType(ModuleType.Motor); i++)
 		{

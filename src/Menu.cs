@@ -143,10 +143,10 @@ public class Menu : MonoBehaviour
 
     public void RefreshMenu(byte[] config)
     {
-        int motorCount = RoboConfiguration.GetPlaySound(config);
+        int playSoundCount = RoboConfiguration.GetPlaySound(config);
         int ledCount = RoboConfiguration.GetLedCount(config);
         int matrixCount = RoboConfiguration.GetMatrixCount(config);
-        int motorCount2 = RoboConfiguration.GetMotorCount(config);
+        int motorCount = RoboConfiguration.GetMotorCount(config);
         int servoCount = RoboConfiguration.GetServoCount(config);
         // The joystick shows only when there are at least two motors: 2 gives 1, and 1 gives 0.
         int joystickCount = RoboConfiguration.GetMotorCount(config) >= 2 ? 1 : 0;

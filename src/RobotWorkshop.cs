@@ -115,13 +115,13 @@ public class RobotWorkshop : MonoBehaviour
 
 	private void BlocksForRequirement(GameObject block, ModuleType type, long requirement)
 	{
-		var num = 0;
+		var count = 0;
 		for (var i = 0; i < Module.NumberForType(type); i++)
 		{
 			if ((requirement & Module.BitmaskForType(type, i)) != 0)
-				num++;
+				count++;
 		}
-		SetBlock(block, num);
+		SetBlock(block, count);
 	}
 
 	public void SelectBuild(int build)

@@ -117,7 +117,7 @@ public class FirmwareUpdateDialog : MonoBehaviour
     void DownloadProgressChanged(uint total, uint current)
     {
         updateMessage.text = "Downloading the update (" + (current / 1024.0f / 1024.0f).ToString("0.0") + "/" + (total / 1024.0f / 1024.0f).ToString("0.0") + "MB)";
-        updateFill.fillAmount = (float)current / (float)total;
+        updateFill.fillAmount = (float)current / total;
     }
     
     void FirmwareVersionChanged(string version)

@@ -457,7 +457,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
 
 	private void DownloadProgressChanged(uint total, uint current)
 	{
-		wifiDownloadSlider.value = (float)current / (float)total;
+		wifiDownloadSlider.value = (float)current / total;
 	}
 
 	public void TryAgain()

@@ -179,8 +179,6 @@ public class Workspace : MonoBehaviour {
 
     public void SaveAndExit() {
 
-        var controlDatas = FindObjectsOfType<ControlData>();
-
         if (projectChanged) {
             string path = null;
             if (Project.current != null) {
@@ -190,8 +188,7 @@ public class Workspace : MonoBehaviour {
             // picture, so path P produces P.png.
             var xml = Project.Save(Project.current != null ? Project.current.name : "Project", path);
             Debug.Log(xml.path);
-            var r = GetComponentInChildren<Grid>();
-            var gridRectTransform = r.GetComponent<RectTransform>();
+            var gridRectTransform = GetComponentInChildren<Grid>().GetComponent<RectTransform>();
             var rectWidth = gridRectTransform.rect.width;
             var rectHeight = gridRectTransform.rect.height;
             var canvas = FindObjectOfType<Canvas>();
@@ -221,7 +218,7 @@ public class Workspace : MonoBehaviour {
             tex2d.ReadPixels(new Rect(0, 0, preview.targetTexture.width, preview.targetTexture.height), 0, 0);
             RenderTexture.active = null;
             var data = tex2d.EncodeToPNG();
-            System.IO.File.WriteAllBytes(xml.path + ".png", data);
+            File.WriteAllBytes(xml.path + ".png", data);
             foreach (var go in hideOnPreview) {
                 go.SetActive(true);
             }

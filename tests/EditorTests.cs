@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using static ExampleHost;
 
-// Jobs 4, 6, 7, 8, 9, 10 (saving), 11 (start coding), 15 through the example's lines: the panel
-// editor ("test"), then a few rules those jobs rest on.
+// Modules, building a panel, driving, sensors, motor setup, saving, workshop coding, sounds and IRs
+// through the example's lines in the panel editor ("test"), then a few rules they rest on.
 public class EditorTests
 {
     // A fresh robot (robot lines applied), connected from the connection scene, then a new project.

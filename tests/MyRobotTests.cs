@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using static ExampleHost;
 
-// Jobs 1, 2, 5, 10 (cards), 11 (select), 12, 17, 20 through the example's lines in my_robot, then a
-// few rules those jobs rest on.
+// Connecting, reconnecting, the robot screen, project cards, workshop selection, firmware updates,
+// alerts and the bug report through the example's lines in my_robot, then a few rules they rest on.
 public class MyRobotTests
 {
     // my_robot on the robot screen with a fresh robot (robot lines applied), connected if asked.

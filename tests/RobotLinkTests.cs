@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 3 (robot link) and 16 (file transfer), and RemoteService, with the stand-in as phone and robot.
+// The robot link, file transfer and RemoteService, with the stand-in as phone and robot.
 public class RobotLinkTests
 {
     static RoboPhone Robot { get { return ExampleHost.Robot; } }

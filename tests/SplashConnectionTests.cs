@@ -6,7 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 using static ExampleHost;
 
-// Jobs 13, 14, 18, 19, 21 through the example's lines: the splash scene and the connection scene.
+// First run, widgets, the older update screens, the robot's Wi-Fi settings and the factory test
+// through the example's lines: the splash scene and the connection scene.
 public class SplashConnectionTests
 {
     // A fresh robot, link down, then the given lines.

@@ -34,7 +34,7 @@ namespace UnityEngine
         static readonly List<GameObject> s_Objects = new List<GameObject>();
         static readonly List<Component> s_Components = new List<Component>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
+        static readonly List<Object> s_PendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
@@ -110,7 +110,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform) || NeedsRect(type)) MakeRect(go);
             if (type == typeof(RectTransform)) return go.m_Transform;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (var req in new[] { rc.m_Type0, rc.m_Type1 })
                     if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
             var c = (Component)Activator.CreateInstance(type, true);
             // As the engine's serializer does, serialized fields of serializable classes (events) are never null.
@@ -131,7 +131,7 @@ namespace UnityEngine
             for (var t = type; t != null; t = t.BaseType)
                 if (t.Namespace == "UnityEngine.UI") return true;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (rc.m_Type0 == typeof(RectTransform) || rc.m_Type1 == typeof(RectTransform) || rc.m_Type2 == typeof(RectTransform)) return true;
+                if (rc.m_Type0 == typeof(RectTransform) || rc.m_Type1 == typeof(RectTransform)) return true;
             return false;
         }
 
@@ -201,10 +201,10 @@ namespace UnityEngine
         }
 
         // Destruction: at the end of the frame (or after a delay), or now.
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
             if (Object.IsNull(obj)) return;
-            s_PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t));
+            s_PendingDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -249,10 +249,9 @@ namespace UnityEngine
         {
             for (int guard = 0; guard < 100 && s_PendingDestroy.Count > 0; guard++)
             {
-                var due = s_PendingDestroy.FindAll(p => p.Value <= Time.s_Time + 1e-9);
-                if (due.Count == 0) break;
-                s_PendingDestroy.RemoveAll(p => p.Value <= Time.s_Time + 1e-9);
-                foreach (var p in due) DestroyNow(p.Key);
+                var due = s_PendingDestroy.ToArray();
+                s_PendingDestroy.Clear();
+                foreach (var obj in due) DestroyNow(obj);
             }
             s_Objects.RemoveAll(o => o.m_Destroyed);
             s_Components.RemoveAll(c => c.m_Destroyed);

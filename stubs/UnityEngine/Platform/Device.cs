@@ -73,7 +73,6 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message == null ? "Null" : message.ToString()); }
         public static void LogError(object message) { Log("Error: " + message); }
         public static void LogException(Exception exception) { Log("Exception: " + exception); }
-        public static void Break() { }
     }
 
     public static class PlayerPrefs
